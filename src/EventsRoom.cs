@@ -27,7 +27,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // Requires an actual positive fur count, not just a fur entry in the stores. Every
                 // trade in this event is paid in fur.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.getStore("fur")>0);
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.getStore("fur")>0);
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -95,7 +95,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // This only checks that a wood entry exists, so a wood count of 0 still lets the
                 // event appear.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.stores.ContainsKey("wood"));
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.stores.ContainsKey("wood"));
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -162,7 +162,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // Wood is only checked for presence here. The onLoad steps below still subtract at
                 // least 1 wood when the count is 0.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.stores.ContainsKey("wood"));
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.stores.ContainsKey("wood"));
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -284,7 +284,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // Presence of fur is enough for the event to appear. The two give buttons each
                 // carry a fur cost of their own.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.stores.ContainsKey("fur"));
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.stores.ContainsKey("fur"));
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -385,7 +385,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // Presence of wood is enough for the event to appear. The 100 and 500 wood costs
                 // sit on the buttons.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.stores.ContainsKey("wood"));
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.stores.ContainsKey("wood"));
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -483,7 +483,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // Presence of fur is enough for the event to appear. The 100 and 500 fur costs sit
                 // on the buttons.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.stores.ContainsKey("fur"));
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.stores.ContainsKey("fur"));
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -575,7 +575,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // Appears only once game state has a world entry; the value of that entry is not
                 // checked. The same gate is used for the master.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.game.ContainsKey("world"));
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.game.ContainsKey("world"));
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -620,7 +620,7 @@ public class EventsRoom{
             isAvailable = delegate {
                 // Same world gate as the scout. The lodging cost itself is only applied when agree
                 // is chosen.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.game.ContainsKey("world"));
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.game.ContainsKey("world"));
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -702,7 +702,7 @@ public class EventsRoom{
             imagefile = "room9_the_sick_man",
             isAvailable = delegate {
                 // Requires at least one medicine, which matches the cost of the give button.
-                return (GameManager.Instance.activeModule == GameManager.Modules.ROOM && GameManager.Instance.getStore("medicine")>0);
+                return (GameManager.Instance.activeModule == ActiveModule.Room && GameManager.Instance.getStore("medicine")>0);
             },
             scenes = new Dictionary<string, scenesParam>
             {
@@ -807,7 +807,7 @@ public class EventsRoom{
             isAvailable = delegate
             {
                 // Outside the room module the event never appears, whatever the stage.
-                if (GameManager.Instance.activeModule == GameManager.Modules.ROOM)
+                if (GameManager.Instance.activeModule == ActiveModule.Room)
                 {
                     // Below stage 2, this check and the one on readmindnum would allow a read only
                     // while readmindnum is 0.

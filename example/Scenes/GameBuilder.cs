@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class GameBuilder {
+	public static void Register () {
+	}
+}

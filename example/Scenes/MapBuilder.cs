@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class MapBuilder {
+	public static void Register () {
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class Prefabs {
+	public static void Register () {
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class PvpBuilder {
+	public static void Register () {
+	}
+}

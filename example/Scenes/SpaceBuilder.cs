@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class SpaceBuilder {
+	public static void Register () {
+	}
+}

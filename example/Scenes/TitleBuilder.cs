@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class TitleBuilder {
+	public static void Register () {
+	}
+}
