@@ -142,12 +142,10 @@ public class PathTap : MonoBehaviour {
           neg -= total_we;
           UpdateOutfit = true;
           GameManager.Instance.addOutfit(key,-num,false);
-          GameManager.Instance.addStore(key,num);
         } else {
           for(int i=0;i<num;i++) {
             UpdateOutfit = true;
             GameManager.Instance.addOutfit(key,-1,false);
-            GameManager.Instance.addStore(key,1);
             neg -= getWeight(key);
             if(neg <= 0) {
               break;
@@ -377,6 +375,7 @@ public class PathTap : MonoBehaviour {
     }
 
     Dictionary<string,float> removeItem = new Dictionary<string, float>();
+    long crystals = 0;
     Transform dps = obj.transform.parent.Find("DpTable");
     foreach(Transform DP in dps) {
       string itemName = DP.gameObject.name;
@@ -387,8 +386,6 @@ public class PathTap : MonoBehaviour {
       // The required amounts are read back from the labels, so they must be refreshed after every
       // level change, as done below.
       float itemNum = float.Parse(DP.Find("Num").GetComponent<UILabel>().text);
-      // On any shortfall the method returns, but crystals charged for earlier rows in this loop
-      // are already deducted while the materials are not.
       if(storeNum < itemNum) {
         if(itemName != "goldnum") {
           SpongeUtils.BroadcastAll("notify",GameManager.Instance.getString("not enough "+itemName));
@@ -418,9 +415,10 @@ public class PathTap : MonoBehaviour {
       } else if (itemName != "goldnum") {
         removeItem.Add(itemName,-itemNum);
       } else {
-        GameManager.Instance.addGame("goldnum",-(long)itemNum);
+        crystals = (long)itemNum;
       }
     }
+    GameManager.Instance.addGame("goldnum",-crystals);
 
     AudioClip cl = Resources.Load("Sounds/p_in",typeof(AudioClip)) as AudioClip;
     GameManager.Instance.Effect_sound(cl);

@@ -149,12 +149,10 @@ public class PvpScene : MonoBehaviour
 					freeNeeded -= totWeight;
 					bcheck = true;
 					GameManager.Instance.addPvpitems (key, -num, false);
-					GameManager.Instance.addStore (key, num);
 				} else {
 					for (int i = 0; i < num; i++) {
 						bcheck = true;
 						GameManager.Instance.addPvpitems (key, -1, false);
-						GameManager.Instance.addStore (key, 1);
 						freeNeeded -= PathTap.getWeight (key);
 						if (freeNeeded <= 0) {
 							break;
@@ -169,6 +167,7 @@ public class PvpScene : MonoBehaviour
 		// Saving happens only when something changed.
 		if (bcheck) {
 			EncryptedPlayerPrefs.SetString ("pvpitems", Json.Serialize (GameManager.Instance.pvpitems));
+			updatePvpTable ();
 		}
 	}
 

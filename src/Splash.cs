@@ -530,7 +530,7 @@ public class Splash : MonoBehaviour {
 		data.Add("outfit",EncryptedPlayerPrefs.GetString("outfit","{}"));
 		data.Add("pvpitems",EncryptedPlayerPrefs.GetString("pvpitems","{}"));
 		post.Add("Data",data);
-		GameManager.Instance.POST("https://"+GameManager.Instance.PlayfabTitleId+".playfabapi.com/Client/UpdateUserData",post,null,true,null);
+		GameManager.Instance.POST("https://"+GameManager.Instance.PlayfabTitleId+".playfabapi.com/Client/UpdateUserData",post,wwwExportRecieved,true,null);
 	}
 
 	void wwwExportRecieved(string text) {

@@ -1,0 +1,103 @@
+// Stands in for the Unity engine's Resources and asset types: prefabs from templates the host registers,
+// TextAssets read from EngineHost.ResourcesPath, blank placeholders for art (AudioClip, Sprite, Texture2D).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine {
+	public static class Resources {
+		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+		public static Object Load (string path) { return Load(path, typeof(Object)); }
+		public static T Load<T> (string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load (string path, Type systemTypeInstance) {
+			Type type = systemTypeInstance;
+			if (EngineHost.prefabs.TryGetValue(path, out Func<GameObject> build) && type.IsAssignableFrom(typeof(GameObject)))
+				return Template(path, build);
+			if (type == typeof(TextAsset) || type == typeof(Object)) {
+				TextAsset text = LoadText(path);
+				if (text != null || type == typeof(TextAsset))
+					return text;
+				type = typeof(GameObject);
+			}
+			string key = path + "|" + type.FullName;
+			if (cache.TryGetValue(key, out Object found))
+				return found;
+			Object blank;
+			string name = path;
+			EngineHost.assetDepth++;
+			try {
+				if (type == typeof(GameObject))
+					blank = new GameObject(name);
+				else if (typeof(Component).IsAssignableFrom(type))
+					blank = new GameObject(name).AddComponent(type);
+				else
+					blank = (Object)Activator.CreateInstance(type, true);
+			} finally {
+				EngineHost.assetDepth--;
+			}
+			blank.name = name;
+			cache[key] = blank;
+			return blank;
+		}
+
+		static GameObject Template (string path, Func<GameObject> build) {
+			if (cache.TryGetValue(path, out Object t) && !t.dead)
+				return (GameObject)t;
+			GameObject go;
+			EngineHost.assetDepth++;
+			try {
+				go = build();
+			} finally {
+				EngineHost.assetDepth--;
+			}
+			cache[path] = go;
+			return go;
+		}
+
+		static TextAsset LoadText (string path) {
+			foreach (string ext in new[] { ".xml", ".txt", ".json", ".bytes", "" }) {
+				string file = Path.Combine(EngineHost.ResourcesPath, path + ext);
+				if (File.Exists(file))
+					return new TextAsset(File.ReadAllBytes(file)) { name = path };
+			}
+			return null;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets () { return new AsyncOperation(); }
+	}
+
+	public class AsyncOperation : YieldInstruction { }
+
+	public class TextAsset : Object {
+		readonly byte[] bytes;
+		public string text { get { return Encoding.UTF8.GetString(bytes); } }
+		internal TextAsset (byte[] data) { bytes = data; }
+	}
+
+	public class AudioClip : Object { }
+
+	/// <summary>Placeholders have an empty rect.</summary>
+	public class Sprite : Object {
+		public Rect rect { get; internal set; }
+	}
+
+	/// <summary>Keeps its pixels (nothing is drawn; Apply does nothing).</summary>
+	public class Texture2D : Object {
+		readonly Color[] pixels;
+		readonly int width, height;
+		Texture2D () : this(1, 1) { }
+		public Texture2D (int width, int height) {
+			this.width = width;
+			this.height = height;
+			pixels = new Color[width * height];
+		}
+		public void SetPixel (int x, int y, Color color) {
+			if (x >= 0 && y >= 0 && x < width && y < height)
+				pixels[y * width + x] = color;
+		}
+		public Color GetPixel (int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+		public void Apply (bool updateMipmaps) { }
+	}
+}
