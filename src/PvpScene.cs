@@ -628,6 +628,8 @@ public class PvpScene : MonoBehaviour
 	}
 
 	public void die(){
+		dead = true;
+		battle_start = false;
 		GameManager.Instance.addGame ("loss", 1);
 		long iscore = GameManager.Instance.getGame("win") * 3 + GameManager.Instance.getGame("loss");
 		GameManager.Instance.ToMobileNative ("leader5", iscore.ToString());

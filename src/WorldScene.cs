@@ -17,7 +17,7 @@ public class WorldScene : World {
 	public UILabel supplies;
 
 	string building;
-	scenesParam enemy;
+	scenesParam foe;
 	float enemyHp;
 	float stunnedUntil;
 
@@ -59,8 +59,10 @@ public class WorldScene : World {
 			move(-1, 0);
 		if (Input.GetKeyDown(KeyCode.RightArrow))
 			move(1, 0);
-		if (activeEvent() != null && eventPopup.currentEvent == null)
+		if (activeEvent() != null && eventPopup.currentEvent == null) {
 			eventStack.RemoveAt(0);
+			updateSupplies();
+		}
 		if (b_drawRoad && activeEvent() == null) {
 			drawRoad();
 			drawMap();
@@ -175,7 +177,7 @@ public class WorldScene : World {
 	/// meat and meds; the enemy strikes every attackDelay seconds.
 	/// </summary>
 	void startCombat (scenesParam sp) {
-		enemy = sp;
+		foe = sp;
 		enemyHp = sp.health;
 		won = false;
 		stunnedUntil = 0;
@@ -186,6 +188,7 @@ public class WorldScene : World {
 		fightButton("eat meat", "eatMeat", _EAT_COOLDOWN);
 		fightButton("use meds", "useMeds", _MEDS_COOLDOWN);
 		showEnemy();
+		updateSupplies();
 		_enemyAttackTimer = HOTween.To(transform, sp.attackDelay, new TweenParms().Prop("localPosition", transform.localPosition).Loops(-1).OnStepComplete(enemyAttack));
 	}
 
@@ -204,16 +207,16 @@ public class WorldScene : World {
 	}
 
 	void showEnemy () {
-		eventPopup.text.text = GameManager.Instance.getString(getEnemyText(enemy.enemy, building)) + "\n" + GameManager.Instance.getString(enemy.enemy) + " " + Mathf.Max(0, Mathf.Ceil(enemyHp)) + "/" + enemy.health;
+		eventPopup.text.text = GameManager.Instance.getString(getEnemyText(foe.enemy, building)) + "\n" + GameManager.Instance.getString(foe.enemy) + " " + Mathf.Max(0, Mathf.Ceil(enemyHp)) + "/" + foe.health;
 	}
 
 	/// <summary>
 	/// The evasive perk dodges a fifth of the hits; a bola stuns the enemy for STUN_DURATION.
 	/// </summary>
 	void enemyAttack () {
-		if (Time.time < stunnedUntil || Random.value > enemy.hit * (perk("evasive") ? 0.8f : 1))
+		if (Time.time < stunnedUntil || Random.value > foe.hit * (perk("evasive") ? 0.8f : 1))
 			return;
-		setHp(plyerhealth - enemy.damage);
+		setHp(plyerhealth - foe.damage);
 		if (plyerhealth <= 0)
 			die();
 	}
@@ -270,8 +273,8 @@ public class WorldScene : World {
 		won = true;
 		HOTween.Kill(transform);
 		SpongeUtils.DestroyAllChild(eventPopup.buttons.transform);
-		if (enemy.loot != null) {
-			foreach (KeyValuePair<string, lootParam> l in enemy.loot) {
+		if (foe.loot != null) {
+			foreach (KeyValuePair<string, lootParam> l in foe.loot) {
 				if (Random.value < l.Value.chance) {
 					NGUIBtn btn = addButton("loot_" + l.Key, "").AddComponent<NGUIBtn>();
 					btn.target = gameObject;
@@ -281,13 +284,13 @@ public class WorldScene : World {
 				}
 			}
 		}
-		if (enemy.buttons == null) {
+		if (foe.buttons == null) {
 			NGUIBtn leave = addButton("leave", GameManager.Instance.getString("leave")).AddComponent<NGUIBtn>();
 			leave.target = gameObject;
 			leave.message = "leaveFight";
 			return;
 		}
-		foreach (string key in enemy.buttons.Keys) {
+		foreach (string key in foe.buttons.Keys) {
 			NGUIBtn btn = addButton(key, GameManager.Instance.getString(key)).AddComponent<NGUIBtn>();
 			btn.target = eventPopup.gameObject;
 			btn.message = "choose";
@@ -396,7 +399,7 @@ public class WorldScene : World {
 	}
 
 	public void updateSupplies () {
-		string text = GameManager.Instance.getString("water") + " " + water + "/" + getMaxWater() + "\n" + GameManager.Instance.getString("hp") + " " + Mathf.Ceil(plyerhealth) + "/" + Mathf.Floor(getMaxHealth());
+		string text = GameManager.Instance.getString("water") + " " + water + "/" + getMaxWater() + "\n" + GameManager.Instance.getString("hp") + " " + Mathf.Floor(plyerhealth) + "/" + Mathf.Floor(getMaxHealth());
 		foreach (KeyValuePair<string, long> item in GameManager.Instance.outfit)
 			text += "\n" + GameManager.Instance.getString(item.Key) + " " + item.Value;
 		supplies.text = text;

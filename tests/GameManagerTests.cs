@@ -188,11 +188,19 @@ public class GameManagerTests {
 		GameManager.Instance.FromNative("noopponent");
 		GameManager.Instance.ToMobileNative("achieve", "10");
 		Assert.Contains("native: achieve 10", EngineHost.Printed);
-		GameObject receiver = new GameObject("receiver");
-		Receiver r = receiver.AddComponent<Receiver>();
+		Receiver r = new GameObject("receiver").AddComponent<Receiver>();
 		GameManager.Instance.ToMobileNative("purchase", "crystal_100");
 		EngineHost.Frame();
 		Assert.Equal("unpaid", r.got);
+
+		// No opponent: the PvP scene plays its bot through readyFight.
+		TestGame.Start("PvP");
+		GameManager.Instance.ToMobileNative("MULTI", "");
+		EngineHost.Frame();
+		Assert.True(TestGame.Find("ReadyPopup").activeSelf);
+		GameManager.Instance.FromNative("opposite|rival|goblin|3|4|20");
+		Assert.Equal("rival", TestGame.Find("ReadyPopup/Child/other/name").GetComponent<UILabel>().text);
+		Assert.Equal("3 wins, 4 loss", TestGame.Find("ReadyPopup/Child/other/history").GetComponent<UILabel>().text);
 	}
 
 	class Receiver : MonoBehaviour {

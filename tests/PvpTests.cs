@@ -93,7 +93,7 @@ public class PvpTests {
 		EngineHost.Frame();
 
 		// the bot answered: a ready popup with both sides and the countdown
-		Assert.Equal("medusa", Text("ReadyPopup/Child/player/name"));
+		Assert.Equal("masked devil", Text("ReadyPopup/Child/player/name"));
 		string bot = Text("ReadyPopup/Child/other/name");
 		Assert.Null(GameObject.Find("Robby/Waiting"));
 		Assert.Equal("3", Text("CountLabel"));
@@ -176,7 +176,11 @@ public class PvpTests {
 		Assert.Equal("the world darkens", Text("toast"));
 		Assert.Equal("{}", EncryptedPlayerPrefs.GetString("pvpitems"));
 		Assert.Equal(3, GM.getStore("bullets"));
+		// while the scene fades out, further blows or pauses count no second loss
+		GM.FromNative("attack|rifle|100");
+		EngineHost.Pause(true);
 		EngineHost.Run(3.1f);
+		Assert.Equal(2, GM.getGame("loss"));
 		Assert.True(scene == null);
 		Assert.Equal("2 wins, 2 loss", Text("me/history"));
 	}

@@ -30,9 +30,9 @@ public class SpaceTests {
 		return EngineHost.Printed.Count(p => p.StartsWith(line));
 	}
 
-	/// <summary>A free enemy of the pool put on the player: the next frame it hits.</summary>
-	static void Hit () {
-		GameObject enemy = Space.EnemyLayer.Cast<Transform>().First(t => !t.gameObject.activeSelf).gameObject;
+	/// <summary>A free enemy (or meteor) of its pool put on the player: the next frame it hits.</summary>
+	static void Hit (string pool = "EnemyLayer", string name = "enemyship") {
+		GameObject enemy = Space.transform.Find(pool).Cast<Transform>().First(t => t.name == name && !t.gameObject.activeSelf).gameObject;
 		enemy.transform.localPosition = Space.player.localPosition;
 		enemy.SetActive(true);
 		EngineHost.Frame();
@@ -115,16 +115,37 @@ public class SpaceTests {
 	}
 
 	[Fact]
-	public void TheFourthHitCrashesWithoutAPopup () {
+	public void MeteorsHitTooAndTheFourthHitCrashesWithoutAPopup () {
 		Fly("{\"goldnum\":22}");
 		for (int i = 0; i < 3; i++) {
-			Hit();
+			Hit("MeteoLayer", "Meteo");
 			TestGame.Click(Revive + "revive");
 		}
-		Hit();
+		Hit("MeteoLayer", "Meteo");
 		Assert.True(Space.done);
 		Assert.Null(GameObject.Find(Hud + "revivePopup"));
 		Assert.Equal(0, GM.getGame("goldnum"));
+	}
+
+	[Theory]
+	[InlineData("{}", true)]
+	[InlineData("{\"power\":1}", false)]
+	public void ABulletTakesOnePlusThePowerBoostOffAnEnemy (string game, bool survives) {
+		Fly(game);
+		SpaceScene space = Space;
+		space.player.localPosition = new Vector3(300, -400, 0);
+		Enemy enemy = space.EnemyLayer.GetChild(0).GetComponent<Enemy>();
+		enemy.setEnemyType(2);
+		enemy.transform.localPosition = new Vector3(0, -200, 0);
+		enemy.gameObject.SetActive(true);
+		GameObject bullet = space.BulletLayer.GetChild(15).gameObject;
+		bullet.transform.localPosition = new Vector3(0, -230, 0);
+		bullet.SetActive(true);
+		int score = int.Parse(space.scoreNum.text);
+		EngineHost.Frame();
+		Assert.False(bullet.activeSelf);
+		Assert.Equal(survives, enemy.gameObject.activeSelf);
+		Assert.InRange(int.Parse(space.scoreNum.text) - score, survives ? 0 : 20, survives ? 1 : 21);
 	}
 
 	[Fact]
@@ -138,10 +159,11 @@ public class SpaceTests {
 		Assert.True(GM.makeCooldown);
 		EngineHost.Run(0.3f);
 		Assert.Null(GameObject.Find("Camera/Space/player/Sprite"));
-		EngineHost.Run(1.5f);
+		Assert.NotNull(GameObject.Find("Camera/Space/player/explosion"));
+		EngineHost.Run(2f);
 		Assert.True(Space.player.Find("explosion") == null);
 		Assert.Equal("Space", EngineHost.CurrentScene);
-		EngineHost.Run(1.5f);
+		EngineHost.Run(1f);
 		Assert.Equal("Game", EngineHost.CurrentScene);
 	}
 

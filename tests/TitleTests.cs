@@ -17,15 +17,20 @@ public class TitleTests {
 		return GameObject.Find(path) != null;
 	}
 
-	/// <summary>The PlayFab stand-in on a fresh data file (or the one given), reached through the redirect.</summary>
-	static string PlayFab (string data = null) {
+	/// <summary>The PlayFab stand-in on a fresh (seeded) data file, reached through the redirect.</summary>
+	static string PlayFab () {
 		string file = Path.Combine(Path.GetTempPath(), "playfab-" + Guid.NewGuid().ToString("N") + ".json");
-		if (data != null)
-			File.WriteAllText(file, data);
 		EngineHost.Redirects["playfabapi.com"] = PlayFabServer.Start(file);
 		return file;
 	}
 
+	static void Escape () {
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Frame();
+		EngineHost.Frame();
+	}
+
+	/// <summary>Frames until the PlayFab reply has been handled.</summary>
 	static void Reply () {
 		EngineHost.Run(0.2f);
 	}
@@ -40,7 +45,7 @@ public class TitleTests {
 		UI2DSprite titleImage = TestGame.Find("Title/titleImage").GetComponent<UI2DSprite>();
 		Assert.Equal(1f, titleImage.alpha);
 		Assert.Equal(Vector3.one, titleImage.transform.localScale);
-		Assert.Equal("title_end_bgm", GM.BgAudio.clip.name);
+		Assert.Equal("Sounds/title_end_bgm", GM.BgAudio.clip.name);
 		Assert.True(GM.BgAudio.isPlaying);
 		Assert.Contains("ad: banner shown", EngineHost.Printed);
 		Assert.DoesNotContain("ad: interstitial shown", EngineHost.Printed);
@@ -204,12 +209,6 @@ public class TitleTests {
 		Escape();
 		TestGame.Click("quitPopUp/Child/yes");
 		Assert.True(EngineHost.QuitRequested);
-	}
-
-	static void Escape () {
-		EngineHost.PressKey(KeyCode.Escape);
-		EngineHost.Frame();
-		EngineHost.Frame();
 	}
 
 	[Fact]

@@ -89,7 +89,7 @@ public class VillageTests {
 	[Fact]
 	public void TrainingPaysRefusesAndStopsAtFiftyHealingTakesOneOff () {
 		const string Row = "TrainingView/Frame/Panel/Table/";
-		Path(("game", "{\"temperature\":5,\"attack power\":20,\"attack speed\":49,\"goldnum\":4,\"fatigue\":2,\"world\":1}"),
+		Path(("game", "{\"temperature\":5,\"attack power\":20,\"attack speed\":49,\"goldnum\":5,\"fatigue\":2,\"world\":1}"),
 			("stores", "{\"red stone\":100,\"meat\":1000,\"fur\":1000,\"wood\":1000}"), ("buildings", "{\"training camp\":1}"));
 		Click("trainingBtn", 1);
 		Assert.Equal("x 2.19", Text("TrainingView/stat/attack power/Num"));
@@ -101,16 +101,24 @@ public class VillageTests {
 		Assert.Equal(868, gm.getStore("meat"));
 		Assert.Equal("1", Text(Row + "attack power/child/DpTable/goldnum/Num"));
 
-		// Past level 20 crystals are paid too; without them the prompt offers the shop.
+		// Past level 20 crystals are paid too, and only once every row is covered.
 		Click(Row + "attack speed/child/Btn");
 		Assert.Equal(50, gm.getGame("attack speed"));
 		Assert.Equal("Max", Text(Row + "attack speed/name/num"));
-		Assert.Equal(0, gm.getGame("goldnum"));
+		Assert.Equal(1, gm.getGame("goldnum"));
 		Click(Row + "attack speed/child/Btn");
+		gm.addStore("meat", -800);
 		Click(Row + "attack power/child/Btn");
+		Assert.Equal("not enough meat", Text("Game/Notice"));
+		Assert.Equal(1, gm.getGame("goldnum"));
 		Assert.Equal(50, gm.getGame("attack speed"));
 		Assert.Equal(21, gm.getGame("attack power"));
 		Assert.Equal(50, gm.getStore("red stone"));
+		// Missing crystals open the prompt, whose yes opens the shop.
+		gm.addStore("meat", 800);
+		gm.addGame("goldnum", -1);
+		Click(Row + "attack power/child/Btn");
+		Assert.Equal(21, gm.getGame("attack power"));
 		Click("YesNoPopUp/Child/yes");
 		Assert.NotNull(GameObject.Find("Shop_Popup"));
 
@@ -147,7 +155,7 @@ public class VillageTests {
 		Assert.Equal("Map", EngineHost.CurrentScene);
 	}
 
-	static EventPopup Popup { get { return TestGame.Find("Game/EventPopup").GetComponent<EventPopup>(); } }
+	static EventPopup Popup { get { return Scene.eventPopup; } }
 	static GameScene Scene { get { return TestGame.Find("Game").GetComponent<GameScene>(); } }
 
 	[Fact]
@@ -249,12 +257,13 @@ public class VillageTests {
 		}
 
 		gm.addOutfit("fur", 10);
+		long stored = gm.getStore("fur");
 		popup.payFromOutfit = true;
 		popup.startEvent(new EventsRoom().Room[0]);
 		Click("EventPopup/Buttons/buy scales");
 		Assert.Equal(0, gm.getOutfit("fur"));
 		Assert.Equal(1, gm.getOutfit("scales"));
-		Assert.Equal(10, gm.getStore("fur"));
+		Assert.Equal(stored, gm.getStore("fur"));
 		Click("EventPopup/Buttons/say goodbye");
 		Assert.Null(GameObject.Find("EventPopup"));
 		Assert.Null(popup.currentEvent);

@@ -46,9 +46,9 @@ public static class GameBuilder {
 
 		View("TrainingView", panel, out path.trainingTable);
 		Rows(path.trainingTable, "trainingUpgrade", new Dictionary<string, string[]> {
-			{ "attack power", new[] { "red stone", "meat", "goldnum" } },
-			{ "attack speed", new[] { "red stone", "fur", "goldnum" } },
-			{ "attack accuracy", new[] { "red stone", "wood", "goldnum" } }
+			{ "attack power", new[] { "goldnum", "red stone", "meat" } },
+			{ "attack speed", new[] { "goldnum", "red stone", "fur" } },
+			{ "attack accuracy", new[] { "goldnum", "red stone", "wood" } }
 		});
 		View("HealingView", panel, out path.healingTable);
 		Rows(path.healingTable, "healingUpgrade", new Dictionary<string, string[]> {

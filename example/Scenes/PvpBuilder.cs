@@ -55,6 +55,7 @@ public static class PvpBuilder {
 		GameObject pack = Build.Add<UIPanel>("pack", robby).gameObject;
 		UITable pvpitemTable = Build.Add<UITable>("pvpitemTable", pack);
 		UILabel outfitfree = Build.Label("outfitfree", robby);
+		// the popups live in the lobby: startCombat hides them with it
 		GameObject waiting = Build.Obj("Waiting", robby, false);
 		Build.Label("Label", waiting, "waiting for an opponent...");
 		GameObject ready = Build.Obj("ReadyPopup", robby, false);
@@ -65,6 +66,7 @@ public static class PvpBuilder {
 			Build.Label("history", s);
 			Build.Add<UI2DSprite>("Image", s);
 		}
+		// combat starts 4 s after the ready message, before the bot's first move (4.5 to 5.5 s)
 		UILabel countLabel = Build.Label("CountLabel", readyChild, "3");
 
 		GameObject combat = Build.Obj("combatPopUp", cam, false);
@@ -78,6 +80,7 @@ public static class PvpBuilder {
 		UILabel free = Build.Label("free", combatChild);
 		UITable suppliesTable = Build.Add<UITable>("suppliesTable", Build.Add<UIPanel>("supplies", combatChild).gameObject);
 
+		// nothing shows it: it stays active, empty until the loot of a won fight
 		GameObject eventPopup = Build.Obj("worldEventPopUp", cam);
 		Build.Add<UITable>("buttons", Build.Obj("Child", eventPopup));
 

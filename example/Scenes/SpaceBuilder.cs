@@ -37,7 +37,9 @@ public static class SpaceBuilder {
 		space.player = Build.Obj("player", go).transform;
 		space.player.localPosition = new Vector3(0, -400, 0);
 		Build.Add<UI2DSprite>("Sprite", space.player.gameObject);
-		Build.Add<ParticleSystem>("explosion", space.player.gameObject, false).gameObject.AddComponent<CFX_AutoDestructShuriken>();
+		ParticleSystem explosion = Build.Add<ParticleSystem>("explosion", space.player.gameObject, false);
+		explosion.duration = 2;
+		explosion.gameObject.AddComponent<CFX_AutoDestructShuriken>();
 
 		GameObject hud = Build.Obj("HUD", go);
 		hud.AddComponent<UIPanel>();
