@@ -201,11 +201,8 @@ public class GameManager : MonoBehaviour {
 	}
 
 	static void addPack (Dictionary<string, long> pack, string key, long value) {
-		long n = get(pack, key) + value;
-		if(n > 0)
-			pack[key] = n;
-		else
-			pack.Remove(key);
+		// A used-up item stays at 0, so the supplies lists can remove its row.
+		pack[key] = System.Math.Max(0, get(pack, key) + value);
 	}
 
 	public void addWoker (string key, long value) {

@@ -401,7 +401,8 @@ public class WorldScene : World {
 	public void updateSupplies () {
 		string text = GameManager.Instance.getString("water") + " " + water + "/" + getMaxWater() + "\n" + GameManager.Instance.getString("hp") + " " + Mathf.Floor(plyerhealth) + "/" + Mathf.Floor(getMaxHealth());
 		foreach (KeyValuePair<string, long> item in GameManager.Instance.outfit)
-			text += "\n" + GameManager.Instance.getString(item.Key) + " " + item.Value;
+			if (item.Value > 0)
+				text += "\n" + GameManager.Instance.getString(item.Key) + " " + item.Value;
 		supplies.text = text;
 	}
 }

@@ -83,17 +83,16 @@ public class GameManagerTests {
 	}
 
 	[Fact]
-	public void PackItemsLeaveThePackAtZero () {
+	public void PackItemsStopAtZero () {
 		TestGame.Fresh(("outfit", "{\"torch\":2}"), ("pvpitems", "{\"rifle\":1}"));
 		GameManager gm = GameManager.Instance;
 		gm.addOutfit("torch", -2, false);
-		Assert.False(gm.outfit.ContainsKey("torch"));
-		Assert.Contains("torch", EncryptedPlayerPrefs.GetString("outfit", "{}"));
+		Assert.Equal(0, gm.outfit["torch"]);
+		Assert.Contains("\"torch\":2", EncryptedPlayerPrefs.GetString("outfit", "{}"));
 		gm.addOutfit("cured meat", 10);
-		Assert.Equal("{\"cured meat\":10}", EncryptedPlayerPrefs.GetString("outfit", "{}"));
+		Assert.Equal("{\"torch\":0,\"cured meat\":10}", EncryptedPlayerPrefs.GetString("outfit", "{}"));
 		gm.addPvpitems("rifle", -3, true);
-		Assert.Empty(gm.pvpitems);
-		Assert.Equal("{}", EncryptedPlayerPrefs.GetString("pvpitems", ""));
+		Assert.Equal("{\"rifle\":0}", EncryptedPlayerPrefs.GetString("pvpitems", ""));
 	}
 
 	[Fact]

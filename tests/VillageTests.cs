@@ -33,7 +33,7 @@ public class VillageTests {
 		Assert.Equal(4, gm.getStore("fur"));
 		Assert.Equal(5, gm.getStore("bullets"));
 		// 15.5 packed in a bag of 10: the bullets go back whole, then one rifle.
-		Assert.Equal("{\"rifle\":2}", EncryptedPlayerPrefs.GetString("outfit"));
+		Assert.Equal("{\"bullets\":0,\"rifle\":2}", EncryptedPlayerPrefs.GetString("outfit"));
 		Assert.Equal(3, gm.getStore("rifle"));
 		// No cured meat: embark does nothing. The first-embark hint is sized to its text.
 		Click("EmbarkBtn");
