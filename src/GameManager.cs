@@ -181,8 +181,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// An item whose count reaches zero leaves the pack. With write false the caller writes the pack
-	/// itself after a batch of changes.
+	/// With write false the caller writes the pack itself after a batch of changes.
 	/// </summary>
 	public void addOutfit (string key, long value, bool write = true) {
 		addPack(outfit, key, value);
