@@ -6,20 +6,16 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public bool mute, loop;
-		public float volume = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play () { isPlaying = true; }
 		public void Pause () { isPlaying = false; }
 		public void Stop () { isPlaying = false; }
-		public void PlayOneShot (AudioClip clip) { }
 	}
 
-	/// <summary>Plays on activation (or Play) and is alive until duration has passed in scaled time.</summary>
+	/// <summary>Plays on activation and is alive until duration has passed in scaled time.</summary>
 	public class ParticleSystem : Component {
 		public float duration = 1f;
 		double start = double.NaN;
-		public void Play () { start = Time.timeD; }
-		public void Stop () { start = double.NaN; }
 		public bool IsAlive (bool withChildren) { return !double.IsNaN(start) && Time.timeD < start + duration - 1e-6; }
 		internal override void Activated () { start = Time.timeD; }
 	}
@@ -45,12 +41,11 @@ namespace UnityEngine {
 	}
 
 	public class BoxCollider2D : Collider2D {
-		public Vector2 offset = Vector2.zero;
 		public Vector2 size = new Vector2(1, 1);
 		public override Bounds bounds {
 			get {
 				Vector3 s = transform.lossyScale;
-				return new Bounds(transform.position + new Vector3(offset.x * s.x, offset.y * s.y, 0), new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), 0));
+				return new Bounds(transform.position, new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), 0));
 			}
 		}
 	}
@@ -58,14 +53,12 @@ namespace UnityEngine {
 	public class Collider : Collider2D { }
 
 	public class BoxCollider : Collider {
-		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
-		/// <summary>World box: transform position + center * lossyScale, size * lossyScale.</summary>
+		/// <summary>World box: at the transform's position, size * lossyScale.</summary>
 		public override Bounds bounds {
 			get {
-				Vector3 s = transform.lossyScale;
-				Vector3 sz = Vector3.Scale(size, s);
-				return new Bounds(transform.position + Vector3.Scale(center, s), new Vector3(Math.Abs(sz.x), Math.Abs(sz.y), Math.Abs(sz.z)));
+				Vector3 sz = Vector3.Scale(size, transform.lossyScale);
+				return new Bounds(transform.position, new Vector3(Math.Abs(sz.x), Math.Abs(sz.y), Math.Abs(sz.z)));
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace UnityEngine {
 
 		internal static readonly List<GameObject> roots = new List<GameObject>();
 		internal static readonly List<Component> all = new List<Component>();
-		internal static readonly List<(Object obj, double due)> destroyQueue = new List<(Object, double)>();
+		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<WWW> web = new List<WWW>();
@@ -78,7 +78,8 @@ namespace UnityEngine {
 			} finally {
 				building--;
 			}
-			AfterBuild(null);
+			foreach (GameObject g in roots.ToArray())
+				Activate(g);
 		}
 
 		public static void Run (float seconds) {
@@ -90,7 +91,6 @@ namespace UnityEngine {
 		public static void Frame () {
 			WaitWeb();
 			Time.frameCount++;
-			Time.unscaledDeltaTime = Step;
 			Time.deltaTime = Step * Time.timeScale;
 			Time.timeD += Time.deltaTime;
 			Input.NextFrame();
@@ -103,34 +103,23 @@ namespace UnityEngine {
 					mb.started = true;
 					Call(mb, "Start", null);
 				}
-			ForLive("Update");
+			foreach (Component c in all.ToArray())
+				if (c is MonoBehaviour mb && mb.live && mb.started && !mb.dead)
+					Call(mb, "Update", null);
 			foreach (Invocation inv in invokes.ToArray())
-				if (invokes.Contains(inv) && Time.timeD + 1e-6 >= inv.due) {
-					invokes.Remove(inv);
-					if (FindMethod(inv.owner.GetType(), inv.name, false) == null)
-						Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.name + " couldn't be called.");
-					else
-						Call(inv.owner, inv.name, null);
-				}
+				if (Time.timeD + 1e-6 >= inv.due && invokes.Remove(inv) && !Call(inv.owner, inv.name, null))
+					Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.name + " couldn't be called.");
 			foreach (Coroutine co in coroutines.ToArray())
 				if (!co.done && co.lastFrame != Time.frameCount && Ready(co))
 					Advance(co);
-			ForLive("LateUpdate");
 			EndOfFrame();
 		}
 
-		static void ForLive (string method) {
-			foreach (Component c in all.ToArray())
-				if (c is MonoBehaviour mb && mb.live && mb.started && !mb.dead)
-					Call(mb, method, null);
-		}
-
 		static void EndOfFrame () {
-			foreach (var d in destroyQueue.ToArray())
-				if (d.due <= Time.timeD + 1e-6) {
-					destroyQueue.Remove(d);
-					DestroyNow(d.obj);
-				}
+			foreach (Object obj in destroyQueue.ToArray()) {
+				destroyQueue.Remove(obj);
+				DestroyNow(obj);
+			}
 			Input.EndFrame();
 			if (pendingScene != null)
 				Start(pendingScene);
@@ -153,7 +142,7 @@ namespace UnityEngine {
 			building = assetDepth = 0;
 			Time.timeScale = 1;
 			Time.timeD = 0;
-			Time.deltaTime = Time.unscaledDeltaTime = 0;
+			Time.deltaTime = 0;
 			Time.frameCount = 0;
 			QuitRequested = false;
 			Printed.Clear();
@@ -169,41 +158,36 @@ namespace UnityEngine {
 
 		// ---- life cycle ----
 
-		/// <summary>After a scene build or Instantiate: Awake then OnEnable for the active components, in tree order.</summary>
-		internal static void AfterBuild (GameObject root) {
-			if (building > 0 || assetDepth > 0)
+		/// <summary>Awake (once) then OnEnable for one component on an active object; engine components hear Activated.</summary>
+		internal static void Wake (Component c) {
+			if (c.dead || !c.go.activeInHierarchy)
 				return;
-			if (root != null) {
-				if (!root.asset && root.activeInHierarchy)
-					Activate(root, null);
+			c.Activated();
+			if (!(c is MonoBehaviour mb))
 				return;
+			if (!mb.awoken) {
+				mb.awoken = true;
+				Call(mb, "Awake", null);
 			}
-			foreach (GameObject g in roots.ToArray())
-				if (g.activeInHierarchy)
-					Activate(g, null);
+			if (mb.enabledField && !mb.live && !mb.dead && mb.go.activeInHierarchy) {
+				mb.live = true;
+				Call(mb, "OnEnable", null);
+			}
 		}
 
-		/// <summary>Runs Awake/OnEnable for one component (only) or for the whole active tree under go.</summary>
-		internal static void Activate (GameObject go, Component only) {
-			foreach (Component c in only != null ? new[] { only } : go.components.ToArray()) {
-				if (c.dead || !go.activeInHierarchy)
-					continue;
-				c.Activated();
-				if (!(c is MonoBehaviour mb))
-					continue;
-				if (!mb.awoken) {
-					mb.awoken = true;
-					Call(mb, "Awake", null);
-				}
-				if (mb.enabledField && !mb.live && !mb.dead && go.activeInHierarchy) {
-					mb.live = true;
-					Call(mb, "OnEnable", null);
-				}
+		/// <summary>After a scene build, an Instantiate or SetActive(true): Wake for the active tree under go, in tree order.</summary>
+		internal static void Activate (GameObject go) {
+			foreach (Component c in go.components.ToArray())
+				Wake(c);
+			foreach (Transform t in go.transform.children.ToArray())
+				Activate(t.go);
+		}
+
+		static void Disable (MonoBehaviour mb) {
+			if (mb.live) {
+				mb.live = false;
+				Call(mb, "OnDisable", null);
 			}
-			if (only == null)
-				foreach (Transform t in go.transform.children.ToArray())
-					if (t.go.activeInHierarchy)
-						Activate(t.go, null);
 		}
 
 		/// <summary>OnDisable down the tree; coroutines and Invokes of its behaviours stop.</summary>
@@ -211,10 +195,7 @@ namespace UnityEngine {
 			foreach (Component c in go.components.ToArray())
 				if (c is MonoBehaviour mb) {
 					StopAll(mb);
-					if (mb.live) {
-						mb.live = false;
-						Call(mb, "OnDisable", null);
-					}
+					Disable(mb);
 				}
 			foreach (Transform t in go.transform.children.ToArray())
 				if (t.go.selfActive)
@@ -233,21 +214,18 @@ namespace UnityEngine {
 				return;
 			bool now = go.activeInHierarchy;
 			if (now && !was)
-				Activate(go, null);
+				Activate(go);
 			else if (was && !now)
 				Deactivate(go);
 		}
 
 		internal static void EnabledChanged (Behaviour b) {
-			if (!(b is MonoBehaviour mb) || b.dead || b.go.asset || building > 0 || !mb.awoken || !b.go.activeInHierarchy)
+			if (!(b is MonoBehaviour mb) || mb.dead || !mb.awoken)
 				return;
-			if (mb.enabledField && !mb.live) {
-				mb.live = true;
-				Call(mb, "OnEnable", null);
-			} else if (!mb.enabledField && mb.live) {
-				mb.live = false;
-				Call(mb, "OnDisable", null);
-			}
+			if (mb.enabledField)
+				Wake(mb);
+			else
+				Disable(mb);
 		}
 
 		internal static void DestroyNow (Object obj) {
@@ -263,10 +241,7 @@ namespace UnityEngine {
 			} else if (obj is Component c && !(c is Transform)) {
 				if (c is MonoBehaviour mb) {
 					StopAll(mb);
-					if (mb.live) {
-						mb.live = false;
-						Call(mb, "OnDisable", null);
-					}
+					Disable(mb);
 					if (mb.awoken)
 						Call(mb, "OnDestroy", null);
 				}
@@ -309,27 +284,19 @@ namespace UnityEngine {
 			return withArg ? pair[1] ?? pair[0] : pair[0] ?? pair[1];
 		}
 
-		/// <summary>Calls a method by name; an exception is printed (as Unity logs it) and the frame goes on. False when there is no such method.</summary>
+		/// <summary>Calls a method by name (a null argument reaches a value-type parameter as its default); an exception is printed
+		/// (as Unity logs it) and the frame goes on. False when there is no such method.</summary>
 		internal static bool Call (MonoBehaviour mb, string name, object arg) {
 			MethodInfo m = FindMethod(mb.GetType(), name, arg != null);
 			if (m == null)
 				return false;
 			object[] args = null;
 			if (m.GetParameters().Length == 1) {
-				Type p = m.GetParameters()[0].ParameterType;
-				object a = arg;
-				if (a == null && p.IsValueType)
-					a = Activator.CreateInstance(p);
-				else if (a != null && !p.IsInstanceOfType(a) && a is IConvertible && typeof(IConvertible).IsAssignableFrom(p)) {
-					try {
-						a = Convert.ChangeType(a, p);
-					} catch (Exception) { }
-				}
-				if (a != null && !p.IsInstanceOfType(a)) {
-					Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + " with a " + a.GetType().Name);
+				if (arg != null && !m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) {
+					Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + " with a " + arg.GetType().Name);
 					return true;
 				}
-				args = new[] { a };
+				args = new[] { arg };
 			}
 			try {
 				object r = m.Invoke(mb, args);
@@ -357,11 +324,7 @@ namespace UnityEngine {
 		// ---- coroutines ----
 
 		static bool Ready (Coroutine co) {
-			if (co.waitFor is WWW www)
-				return www.isDone;
-			if (co.waitFor is Coroutine other)
-				return other.done;
-			return Time.timeD + 1e-6 >= co.until;
+			return co.waitFor != null ? co.waitFor.isDone : Time.timeD + 1e-6 >= co.until;
 		}
 
 		/// <summary>Runs a coroutine to its next yield; nested IEnumerators run inside it.</summary>
@@ -396,8 +359,8 @@ namespace UnityEngine {
 				}
 				if (y is WaitForSeconds w)
 					co.until = Time.timeD + w.seconds;
-				else if (y is WWW || y is Coroutine)
-					co.waitFor = y;
+				else if (y is WWW www)
+					co.waitFor = www;
 				return;
 			}
 		}

@@ -36,8 +36,8 @@ namespace UnityEngine {
 			components.Add(c);
 			if (!asset) {
 				EngineHost.all.Add(c);
-				if (EngineHost.building == 0 && activeInHierarchy)
-					EngineHost.Activate(this, c);
+				if (EngineHost.building == 0)
+					EngineHost.Wake(c);
 			}
 			return c;
 		}
@@ -49,9 +49,8 @@ namespace UnityEngine {
 					return c;
 			return null;
 		}
-		public T GetComponentInChildren<T> () { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T> (bool includeInactive) {
-			T[] found = GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInChildren<T> () {
+			T[] found = GetComponentsInChildren<T>(false);
 			return found.Length > 0 ? found[0] : default(T);
 		}
 		public T[] GetComponentsInChildren<T> () { return GetComponentsInChildren<T>(false); }
@@ -60,9 +59,12 @@ namespace UnityEngine {
 			Collect(this, includeInactive, list);
 			return list.ToArray();
 		}
-		static void Collect<T> (GameObject go, bool includeInactive, List<T> list) {
+		/// <summary>Components of type T down the tree (GameObjects too, for FindObjectsOfType&lt;GameObject&gt;).</summary>
+		internal static void Collect<T> (GameObject go, bool includeInactive, List<T> list) {
 			if (!includeInactive && !go.activeInHierarchy)
 				return;
+			if (go is T g)
+				list.Add(g);
 			foreach (Component c in go.components)
 				if (c is T t && !c.dead)
 					list.Add(t);
@@ -78,9 +80,7 @@ namespace UnityEngine {
 			if (!EngineHost.Message(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage (string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage (string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage (string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage (string methodName, object value, SendMessageOptions options) {
 			if (!Broadcast(this, methodName, value) && options == SendMessageOptions.RequireReceiver && activeInHierarchy)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
@@ -94,11 +94,11 @@ namespace UnityEngine {
 			return got;
 		}
 
-		/// <summary>An active object by name, or by path such as "a/b" ("/a/b" starts at a root).</summary>
+		/// <summary>An active object by name, or by path such as "a/b".</summary>
 		public static GameObject Find (string name) {
-			string[] parts = name.TrimStart('/').Split('/');
+			string[] parts = name.Split('/');
 			foreach (GameObject root in EngineHost.roots.ToArray()) {
-				GameObject found = name.StartsWith("/") ? FindPath(root, parts) : FindAny(root, parts);
+				GameObject found = FindAny(root, parts);
 				if (found != null)
 					return found;
 			}
@@ -107,23 +107,19 @@ namespace UnityEngine {
 		static GameObject FindAny (GameObject go, string[] parts) {
 			if (!go.activeInHierarchy)
 				return null;
-			GameObject found = FindPath(go, parts);
-			if (found != null)
-				return found;
+			if (go.name == parts[0]) {
+				Transform t = go.transform;
+				for (int i = 1; i < parts.Length && t != null; i++)
+					t = t.Find(parts[i]);
+				if (t != null && t.gameObject.activeInHierarchy)
+					return t.gameObject;
+			}
 			foreach (Transform child in go.transform.children) {
-				found = FindAny(child.gameObject, parts);
+				GameObject found = FindAny(child.gameObject, parts);
 				if (found != null)
 					return found;
 			}
 			return null;
-		}
-		static GameObject FindPath (GameObject go, string[] parts) {
-			if (go.name != parts[0] || !go.activeInHierarchy)
-				return null;
-			Transform t = go.transform;
-			for (int i = 1; i < parts.Length && t != null; i++)
-				t = t.Find(parts[i]);
-			return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
 		}
 	}
 
@@ -133,18 +129,10 @@ namespace UnityEngine {
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public T GetComponent<T> () { return go.GetComponent<T>(); }
-		public T GetComponentInChildren<T> () { return go.GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T> (bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T> () { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T> () { return go.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage (string methodName) { go.SendMessage(methodName); }
-		public void SendMessage (string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-		public void SendMessage (string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage (string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage (string methodName) { go.BroadcastMessage(methodName); }
-		public void BroadcastMessage (string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage (string methodName, object value) { go.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage (string methodName, object value, SendMessageOptions options) { go.BroadcastMessage(methodName, value, options); }
 		/// <summary>Called when the object becomes active in the scene (engine components such as ParticleSystem use it).</summary>
 		internal virtual void Activated () { }
 	}

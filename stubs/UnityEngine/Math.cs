@@ -17,7 +17,6 @@ namespace UnityEngine {
 	public struct Vector3 {
 		public float x, y, z;
 		public Vector3 (float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3 (float x, float y) { this.x = x; this.y = y; z = 0; }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 back { get { return new Vector3(0, 0, -1); } }
@@ -89,11 +88,6 @@ namespace UnityEngine {
 		}
 	}
 
-	public struct Rect {
-		public float x, y, width, height;
-		public Rect (float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-	}
-
 	public static class Mathf {
 		public const float Infinity = float.PositiveInfinity;
 		public static float Abs (float f) { return Math.Abs(f); }
@@ -105,9 +99,6 @@ namespace UnityEngine {
 		public static float Clamp01 (float v) { return Clamp(v, 0f, 1f); }
 		public static float Ceil (float f) { return (float)Math.Ceiling(f); }
 		public static float Floor (float f) { return (float)Math.Floor(f); }
-		public static int FloorToInt (float f) { return (int)Math.Floor(f); }
-		public static float Round (float f) { return (float)Math.Round(f); }
-		public static int RoundToInt (float f) { return (int)Math.Round(f); }
 		public static float Min (float a, float b) { return a < b ? a : b; }
 		public static int Min (int a, int b) { return a < b ? a : b; }
 		public static float Max (float a, float b) { return a > b ? a : b; }

@@ -12,10 +12,7 @@ namespace UnityEngine {
 		public void Invoke (string methodName, float time) {
 			EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, name = methodName, due = Time.timeD + Math.Max(time, 0f) });
 		}
-		public void CancelInvoke () { EngineHost.invokes.RemoveAll(i => i.owner == (object)this); }
 		public void CancelInvoke (string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == (object)this && i.name == methodName); }
-		public bool IsInvoking () { return EngineHost.invokes.Exists(i => i.owner == (object)this); }
-		public bool IsInvoking (string methodName) { return EngineHost.invokes.Exists(i => i.owner == (object)this && i.name == methodName); }
 
 		public Coroutine StartCoroutine (string methodName) {
 			MethodInfo m = EngineHost.FindMethod(GetType(), methodName, false);
@@ -55,7 +52,7 @@ namespace UnityEngine {
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal int lastFrame = -1;
-		internal object waitFor;
+		internal WWW waitFor;
 		internal double until;
 		internal void Finish () {
 			done = true;
@@ -74,5 +71,4 @@ namespace UnityEngine {
 		public RequireComponent (Type requiredComponent) { }
 	}
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 }

@@ -24,10 +24,10 @@ namespace UnityEngine {
 		public static bool operator != (Object a, Object b) { return !(a == b); }
 		public static implicit operator bool (Object o) { return !IsNull(o); }
 
-		public static void Destroy (Object obj) { Destroy(obj, 0f); }
-		public static void Destroy (Object obj, float t) {
+		/// <summary>At the end of the frame.</summary>
+		public static void Destroy (Object obj) {
 			if (!IsNull(obj))
-				EngineHost.destroyQueue.Add((obj, t > 0 ? Time.time + t : double.NegativeInfinity));
+				EngineHost.destroyQueue.Add(obj);
 		}
 		public static void DestroyImmediate (Object obj) { EngineHost.DestroyNow(obj); }
 
@@ -42,19 +42,8 @@ namespace UnityEngine {
 		public static T[] FindObjectsOfType<T> () {
 			List<T> found = new List<T>();
 			foreach (GameObject root in EngineHost.roots.ToArray())
-				Collect(root, found);
+				GameObject.Collect(root, false, found);
 			return found.ToArray();
-		}
-		static void Collect<T> (GameObject go, List<T> found) {
-			if (!go.activeInHierarchy)
-				return;
-			if (go is T g)
-				found.Add(g);
-			foreach (Component c in go.components)
-				if (c is T t && !c.dead)
-					found.Add(t);
-			foreach (Transform child in go.transform.children)
-				Collect(child.gameObject, found);
 		}
 
 		public static Object Instantiate (Object original) { return Clone(original); }
@@ -63,13 +52,7 @@ namespace UnityEngine {
 		static Object Clone (Object original) {
 			if (IsNull(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src == null) {
-				Object copy = (Object)original.MemberwiseClone();
-				copy.dead = false;
-				copy.id = ++nextId;
-				return copy;
-			}
+			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject root;
 			EngineHost.building++;
@@ -82,7 +65,8 @@ namespace UnityEngine {
 			} finally {
 				EngineHost.building--;
 			}
-			EngineHost.AfterBuild(root);
+			if (EngineHost.building == 0 && !root.asset)
+				EngineHost.Activate(root);
 			return map[original];
 		}
 

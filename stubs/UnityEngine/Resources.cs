@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's Resources and asset types: prefabs from templates the host registers,
-// TextAssets read from EngineHost.ResourcesPath, blank placeholders for art (AudioClip, Sprite, Texture2D).
+// TextAssets read from EngineHost.ResourcesPath, blank placeholders for art (AudioClip, Sprite); Texture2D.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,6 @@ namespace UnityEngine {
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
 		public static Object Load (string path) { return Load(path, typeof(Object)); }
-		public static T Load<T> (string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load (string path, Type systemTypeInstance) {
 			Type type = systemTypeInstance;
 			if (EngineHost.prefabs.TryGetValue(path, out Func<GameObject> build) && type.IsAssignableFrom(typeof(GameObject)))
@@ -25,19 +24,13 @@ namespace UnityEngine {
 			if (cache.TryGetValue(key, out Object found))
 				return found;
 			Object blank;
-			string name = path;
 			EngineHost.assetDepth++;
 			try {
-				if (type == typeof(GameObject))
-					blank = new GameObject(name);
-				else if (typeof(Component).IsAssignableFrom(type))
-					blank = new GameObject(name).AddComponent(type);
-				else
-					blank = (Object)Activator.CreateInstance(type, true);
+				blank = type == typeof(GameObject) ? new GameObject(path) : (Object)Activator.CreateInstance(type, true);
 			} finally {
 				EngineHost.assetDepth--;
 			}
-			blank.name = name;
+			blank.name = path;
 			cache[key] = blank;
 			return blank;
 		}
@@ -57,7 +50,7 @@ namespace UnityEngine {
 		}
 
 		static TextAsset LoadText (string path) {
-			foreach (string ext in new[] { ".xml", ".txt", ".json", ".bytes", "" }) {
+			foreach (string ext in new[] { ".xml", ".txt", ".json" }) {
 				string file = Path.Combine(EngineHost.ResourcesPath, path + ext);
 				if (File.Exists(file))
 					return new TextAsset(File.ReadAllBytes(file)) { name = path };
@@ -78,16 +71,12 @@ namespace UnityEngine {
 
 	public class AudioClip : Object { }
 
-	/// <summary>Placeholders have an empty rect.</summary>
-	public class Sprite : Object {
-		public Rect rect { get; internal set; }
-	}
+	public class Sprite : Object { }
 
 	/// <summary>Keeps its pixels (nothing is drawn; Apply does nothing).</summary>
 	public class Texture2D : Object {
 		readonly Color[] pixels;
 		readonly int width, height;
-		Texture2D () : this(1, 1) { }
 		public Texture2D (int width, int height) {
 			this.width = width;
 			this.height = height;

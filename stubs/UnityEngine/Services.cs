@@ -5,11 +5,10 @@ namespace UnityEngine {
 	public static class Time {
 		internal static double timeD;
 		internal static int frameCount;
-		/// <summary>Scales deltaTime, WaitForSeconds, Invoke and delayed Destroy; 0 pauses them.</summary>
+		/// <summary>Scales deltaTime, WaitForSeconds and Invoke; 0 pauses them.</summary>
 		public static float timeScale = 1f;
 		/// <summary>EngineHost.Step * timeScale.</summary>
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		/// <summary>Scaled seconds since the engine started (or was Reset).</summary>
 		public static float time { get { return (float)timeD; } }
 	}
@@ -51,7 +50,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log (object message) { EngineHost.Print(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning (object message) { EngineHost.Print("Warning: " + message); }
 		public static void LogError (object message) { EngineHost.Print("Error: " + message); }
 	}
 

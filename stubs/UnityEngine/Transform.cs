@@ -16,7 +16,6 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Keeps the local position, scale and rotation either way (plain stand-in).</summary>
-		public void SetParent (Transform p) { SetParent(p, true); }
 		public void SetParent (Transform p, bool worldPositionStays) {
 			if (ReferenceEquals(p, parentField))
 				return;
