@@ -28,4 +28,18 @@ public static class Build {
 		btn.message = message;
 		return btn;
 	}
+
+	/// <summary>A SpongeBtn with its caption in a child "Label".</summary>
+	public static SpongeBtn Button (string name, GameObject parent, GameObject target, string message, string label) {
+		SpongeBtn btn = Sponge(name, parent, target, message);
+		Label("Label", btn.gameObject, label);
+		return btn;
+	}
+
+	/// <summary>A label translated by LocalText from its English text.</summary>
+	public static LocalText Text (string name, GameObject parent, string english) {
+		LocalText t = Label(name, parent).gameObject.AddComponent<LocalText>();
+		t.english = english;
+		return t;
+	}
 }

@@ -11,19 +11,7 @@ public static class EncryptedPlayerPrefs {
 		return PlayerPrefs.GetString(key, defaultValue);
 	}
 
-	public static void SetInt (string key, int value) {
-		PlayerPrefs.SetInt(key, value);
-	}
-
-	public static int GetInt (string key, int defaultValue = 0) {
-		return PlayerPrefs.GetInt(key, defaultValue);
-	}
-
 	public static bool HasKey (string key) {
 		return PlayerPrefs.HasKey(key);
-	}
-
-	public static void DeleteKey (string key) {
-		PlayerPrefs.DeleteKey(key);
 	}
 }

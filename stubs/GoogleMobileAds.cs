@@ -36,10 +36,6 @@ namespace GoogleMobileAds.Api {
 			if (loaded)
 				EngineHost.Print("ad: banner hidden");
 		}
-
-		public void Destroy () {
-			loaded = false;
-		}
 	}
 
 	public class InterstitialAd {

@@ -17,7 +17,7 @@ public static class GameBuilder {
 		GameScene scene = root.AddComponent<GameScene>();
 		scene.tabs = Build.Obj("Tabs", root);
 		foreach (string m in new[] { "Room", "Outside", "Path", "Ship" })
-			Button(m, scene.tabs, root, "OnTabClick", m);
+			Build.Button(m, scene.tabs, root, "OnTabClick", m);
 		scene.panels = Build.Obj("Panels", root);
 		Build.Obj("Room", scene.panels, false);
 		Build.Obj("Outside", scene.panels, false);
@@ -29,10 +29,10 @@ public static class GameBuilder {
 
 	static void BuildPath (GameObject panel) {
 		PathTap path = panel.AddComponent<PathTap>();
-		path.PathText = Text("PathText", panel, "a dusty path leads out of the village");
-		Button("suppliesBtn", panel, panel, "clickSuppliesView", "supplies");
-		path.trainingBtn = Button("trainingBtn", panel, panel, "OnBtnClick", "training");
-		path.healingBtn = Button("healingBtn", panel, panel, "OnBtnClick", "healing");
+		path.PathText = Build.Text("PathText", panel, "a dusty path leads out of the village");
+		Build.Button("suppliesBtn", panel, panel, "clickSuppliesView", "supplies");
+		path.trainingBtn = Build.Button("trainingBtn", panel, panel, "OnBtnClick", "training");
+		path.healingBtn = Build.Button("healingBtn", panel, panel, "OnBtnClick", "healing");
 		path.EmbarkBtn = Build.Add<CoolingBtn>("EmbarkBtn", panel);
 		path.EmbarkBtn.target = panel;
 		path.EmbarkBtn.message = "OnEmbarkClick";
@@ -64,7 +64,7 @@ public static class GameBuilder {
 		GameObject pan = Build.Add<UIPanel>("Panel", Build.Obj("Frame", view)).gameObject;
 		table = Build.Add<UITable>("Table", pan);
 		Build.Obj("stat", view);
-		Button("CloseBtn", Build.Obj("Title", view), parent, "closeView", "close");
+		Build.Button("CloseBtn", Build.Obj("Title", view), parent, "closeView", "close");
 		return view;
 	}
 
@@ -73,7 +73,7 @@ public static class GameBuilder {
 		Transform stat = table.transform.parent.parent.parent.Find("stat");
 		foreach (KeyValuePair<string, string[]> r in rows) {
 			GameObject row = Build.Obj(r.Key, table.gameObject);
-			GameObject name = Text("name", row, r.Key).gameObject;
+			GameObject name = Build.Text("name", row, r.Key).gameObject;
 			Build.Label("num", name);
 			Build.Add<TweenScale>("arrow", name);
 			GameObject child = Build.Add<TweenScale>("child", row).gameObject;
@@ -83,36 +83,24 @@ public static class GameBuilder {
 			Build.Label("Label", btn.gameObject, message == "trainingUpgrade" ? "upgrade" : "heal");
 			GameObject dps = Build.Obj("DpTable", child);
 			foreach (string item in r.Value)
-				Build.Label("Num", Text(item, dps, item).gameObject, "0");
-			Build.Label("Num", Text(r.Key, stat.gameObject, r.Key).gameObject);
+				Build.Label("Num", Build.Text(item, dps, item).gameObject, "0");
+			Build.Label("Num", Build.Text(r.Key, stat.gameObject, r.Key).gameObject);
 		}
-	}
-
-	static SpongeBtn Button (string name, GameObject parent, GameObject target, string message, string label) {
-		SpongeBtn btn = Build.Sponge(name, parent, target, message);
-		Build.Label("Label", btn.gameObject, label);
-		return btn;
-	}
-
-	static LocalText Text (string name, GameObject parent, string english) {
-		LocalText t = Build.Label(name, parent).gameObject.AddComponent<LocalText>();
-		t.english = english;
-		return t;
 	}
 
 	// The row of the supplies lists (PathTap and PvpScene): name/num, name/arrow, child/updown/+ - 10+ 10-,
 	// child/weight/Num, child/available/Num.
 	static GameObject BuildSupply () {
 		GameObject row = Build.Obj("supply");
-		GameObject name = Text("name", row, null).gameObject;
+		GameObject name = Build.Text("name", row, null).gameObject;
 		Build.Label("num", name);
 		Build.Obj("arrow", name);
 		GameObject child = Build.Obj("child", row);
 		GameObject updown = Build.Obj("updown", child);
 		foreach (string b in new[] { "+", "-", "10+", "10-" })
-			Build.Label("Label", Build.Add<SpongeBtn>(b, updown).gameObject, b);
-		Build.Label("Num", Text("weight", child, "weight").gameObject);
-		Build.Label("Num", Text("available", child, "available").gameObject);
+			Build.Button(b, updown, null, null, b);
+		Build.Label("Num", Build.Text("weight", child, "weight").gameObject);
+		Build.Label("Num", Build.Text("available", child, "available").gameObject);
 		return row;
 	}
 

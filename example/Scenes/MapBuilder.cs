@@ -20,7 +20,7 @@ public static class MapBuilder {
 		world.toast = Build.Label("Notice", root);
 		GameObject directions = Build.Obj("Directions", root);
 		foreach (string d in new[] { "up", "down", "left", "right" })
-			Build.Label("Label", Build.Sponge(d, directions, root, "moveClick").gameObject, d);
+			Build.Button(d, directions, root, "moveClick", d);
 		world.eventPopup = GameBuilder.BuildEventPopup(root);
 		world.eventPopup.payFromOutfit = true;
 		world.eventPopup.combatTarget = root;

@@ -10,6 +10,15 @@ public static class Prefabs {
 		EngineHost.RegisterPrefab("Prefabs/Shop_Popup", ShopPopup);
 	}
 
+	/// <summary>A hidden copy of the shop prefab under parent, as the Space and PvP scenes hold it.</summary>
+	public static Shop Shop (GameObject parent) {
+		GameObject shop = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Shop_Popup"));
+		shop.name = "Shop_Popup";
+		shop.transform.parent = parent.transform;
+		shop.SetActive(false);
+		return shop.GetComponent<Shop>();
+	}
+
 	/// <summary>
 	/// Popup / Child / Label, Child / yes (only with a yes button), Child / close.
 	/// </summary>
@@ -21,8 +30,8 @@ public static class Prefabs {
 		GameObject child = Build.Obj("Child", root);
 		Build.Label("Label", child, yes ? "" : "try our other game!");
 		if (yes)
-			Build.Label("Label", Build.Sponge("yes", child, root, "OnYes").gameObject, "yes");
-		Build.Label("Label", Build.Sponge("close", child, root, "OnClose").gameObject, yes ? "no" : "close");
+			Build.Button("yes", child, root, "OnYes", "yes");
+		Build.Button("close", child, root, "OnClose", yes ? "no" : "close");
 		return root;
 	}
 
@@ -36,18 +45,18 @@ public static class Prefabs {
 		Shop shop = root.AddComponent<Shop>();
 		GameObject child = Build.Obj("Child", root);
 		Build.Label("Title", child, "shop");
-		Build.Label("Label", Build.Sponge("materialsTab", child, root, "tab").gameObject, "materials");
-		Build.Label("Label", Build.Sponge("crystalsTab", child, root, "tab").gameObject, "crystals");
+		Build.Button("materialsTab", child, root, "tab", "materials");
+		Build.Button("crystalsTab", child, root, "tab", "crystals");
 		shop.materials = Page(child, root, "materials", "wood_1000", "fur_500", "meat_500");
 		shop.crystals = Page(child, root, "crystals", "crystal_100", "crystal_500", "crystal_1200");
-		Build.Label("Label", Build.Sponge("close", child, root, "close").gameObject, "close");
+		Build.Button("close", child, root, "close", "close");
 		return root;
 	}
 
 	static GameObject Page (GameObject parent, GameObject shop, string name, params string[] products) {
 		GameObject page = Build.Obj(name, parent);
 		foreach (string id in products)
-			Build.Label("Label", Build.Sponge(id, page, shop, "buy").gameObject, id.Replace('_', ' '));
+			Build.Button(id, page, shop, "buy", id.Replace('_', ' '));
 		return page;
 	}
 }

@@ -41,12 +41,12 @@ public static class PvpBuilder {
 		GameObject image = Build.Sponge("Image", char1, null, "selectChar").gameObject;
 		image.AddComponent<UI2DSprite>();
 		image.AddComponent<UIDragScrollView>();
-		Build.Label("name", char1).gameObject.AddComponent<LocalText>();
+		Build.Text("name", char1, null);
 
 		GameObject robby = Build.Obj("Robby", cam);
 		GameObject me = Build.Obj("me", robby);
 		GameObject info = Build.Obj("playerInfo", me);
-		Build.Label("name", info).gameObject.AddComponent<LocalText>();
+		Build.Text("name", info, null);
 		Build.Add<UI2DSprite>("Image", info);
 		Build.Label("history", me);
 		GameObject players = Build.Add<UIScrollView>("players", robby).gameObject;
@@ -89,14 +89,11 @@ public static class PvpBuilder {
 		toast.gameObject.SetActive(false);
 		GameObject fadeOut = Build.Add<UI2DSprite>("FadeOut", cam, false).gameObject;
 		GameObject mask = Build.Add<UI2DSprite>("Mask_ani", cam, false).gameObject;
-		GameObject shop = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Shop_Popup"));
-		shop.name = "Shop_Popup";
-		shop.transform.parent = cam.transform;
-		shop.SetActive(false);
+		Shop shop = Prefabs.Shop(cam);
 
-		Build.Label("Label", Build.Sponge("fight", robby, null, "fightClick").gameObject, "fight");
-		Build.Label("Label", Build.Sponge("home", robby, null, "gotoHome").gameObject, "home");
-		Build.Label("Label", Build.Sponge("shop", robby, null, "ShopClick").gameObject, "shop");
+		Build.Button("fight", robby, null, "fightClick", "fight");
+		Build.Button("home", robby, null, "gotoHome", "home");
+		Build.Button("shop", robby, null, "ShopClick", "shop");
 
 		// last in the tree, so the labels it writes to in Awake have woken first
 		PvpScene scene = Build.Add<PvpScene>("PvpScene", null);
@@ -119,7 +116,7 @@ public static class PvpBuilder {
 		scene.char1 = char1;
 		scene.Mask_ani = mask;
 		scene.Waiting = waiting;
-		scene.Shop_Popup = shop.GetComponent<Shop>();
+		scene.Shop_Popup = shop;
 		scene.laser = Resources.Load("Images/laser", typeof(Sprite)) as Sprite;
 		scene.grenade = Resources.Load("Images/grenade", typeof(Sprite)) as Sprite;
 		scene.bola = Resources.Load("Images/bola", typeof(Sprite)) as Sprite;

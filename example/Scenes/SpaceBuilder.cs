@@ -46,7 +46,7 @@ public static class SpaceBuilder {
 		space.HudT = hud.transform;
 		space.scoreNum = Build.Label("scoreNum", hud, "0");
 		space.MoveMeter = Build.Label("MoveMeter", hud, "0");
-		space.Title = Build.Label("Title", hud).gameObject.AddComponent<LocalText>();
+		space.Title = Build.Text("Title", hud, null);
 		SpongeBtn pause = Build.Sponge("pause", hud, go, "pauseClick");
 		pause.transform.localPosition = new Vector3(310, 590, 0);
 		space.pauseBtn = pause.gameObject.AddComponent<BoxCollider>();
@@ -62,10 +62,7 @@ public static class SpaceBuilder {
 		Build.Label("costNum", Build.Obj("image", Build.Sponge("revive", child, go, "reviveBtnClick").gameObject));
 		Build.Sponge("give up", child, go, "reviveBtnClick");
 
-		space.Shop_Popup = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Shop_Popup"))).GetComponent<Shop>();
-		space.Shop_Popup.name = "Shop_Popup";
-		space.Shop_Popup.transform.parent = hud.transform;
-		space.Shop_Popup.gameObject.SetActive(false);
+		space.Shop_Popup = Prefabs.Shop(hud);
 
 		// The ending: the score with the credits under it, and the battle picture rising from below.
 		GameObject ending = Build.Obj("Ending", go);

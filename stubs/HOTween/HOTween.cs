@@ -8,15 +8,7 @@ using Holoville.HOTween.Core;
 using UnityEngine;
 
 namespace Holoville.HOTween {
-	public enum EaseType {
-		Linear, EaseInSine, EaseOutSine, EaseInOutSine, EaseInQuad, EaseOutQuad, EaseInOutQuad,
-		EaseInCubic, EaseOutCubic, EaseInOutCubic, EaseInQuart, EaseOutQuart, EaseInOutQuart,
-		EaseInQuint, EaseOutQuint, EaseInOutQuint, EaseInExpo, EaseOutExpo, EaseInOutExpo,
-		EaseInCirc, EaseOutCirc, EaseInOutCirc, EaseInElastic, EaseOutElastic, EaseInOutElastic,
-		EaseInBack, EaseOutBack, EaseInOutBack, EaseInBounce, EaseOutBounce, EaseInOutBounce
-	}
-
-	public enum LoopType { Restart, Yoyo }
+	public enum EaseType { Linear, EaseInQuad, EaseInCirc, EaseOutBack, EaseOutBounce }
 
 	public enum PathType { Linear, Curved }
 
@@ -66,7 +58,6 @@ namespace Holoville.HOTween {
 		internal readonly List<PropParms> props = new List<PropParms>();
 		internal float delay;
 		internal int loops = 1;
-		internal LoopType loopType;
 		internal TweenDelegate.TweenCallback onComplete, onStepComplete;
 
 		public TweenParms Prop (string p_propName, object p_endVal) {
@@ -88,12 +79,7 @@ namespace Holoville.HOTween {
 		}
 
 		public TweenParms Loops (int p_loops) {
-			return Loops(p_loops, LoopType.Restart);
-		}
-
-		public TweenParms Loops (int p_loops, LoopType p_loopType) {
 			loops = p_loops;
-			loopType = p_loopType;
 			return this;
 		}
 

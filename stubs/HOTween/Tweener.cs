@@ -7,10 +7,9 @@ using UnityEngine;
 
 namespace Holoville.HOTween {
 	public class Tweener {
-		public readonly object target;
-		public readonly float duration;
-		public bool isComplete;
+		internal readonly object target;
 		internal bool killed;
+		readonly float duration;
 		readonly TweenParms parms;
 		readonly List<Action<float>> setters = new List<Action<float>>();
 		float delayLeft, elapsed;
@@ -22,10 +21,6 @@ namespace Holoville.HOTween {
 			this.duration = duration;
 			this.parms = parms;
 			delayLeft = parms.delay;
-		}
-
-		public void Kill () {
-			killed = true;
 		}
 
 		internal void Update (float dt) {
@@ -47,8 +42,6 @@ namespace Holoville.HOTween {
 			elapsed += dt;
 			bool stepDone = elapsed >= duration - 0.0001f;
 			float f = stepDone ? 1f : elapsed / duration;
-			if (parms.loopType == LoopType.Yoyo && loopsDone % 2 == 1)
-				f = 1f - f;
 			foreach (Action<float> set in setters)
 				set(f);
 			if (!stepDone)
@@ -59,7 +52,7 @@ namespace Holoville.HOTween {
 				elapsed = 0f;
 			bool done = parms.loops >= 0 && loopsDone >= parms.loops;
 			if (done)
-				isComplete = killed = true;
+				killed = true;
 			if (parms.onStepComplete != null)
 				parms.onStepComplete();
 			if (done && parms.onComplete != null)
