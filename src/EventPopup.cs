@@ -38,6 +38,13 @@ public class EventPopup : MonoBehaviour {
 			combatTarget.SendMessage("startCombat", s);
 			return;
 		}
+		showButtons(s);
+	}
+
+	/// <summary>
+	/// A button for each choice of the scene, disabled while it is not available; a click runs choose.
+	/// </summary>
+	public void showButtons (scenesParam s) {
 		foreach (KeyValuePair<string, Buttons> b in s.buttons) {
 			GameObject go = new GameObject(b.Key);
 			go.transform.parent = buttons.transform;

@@ -201,7 +201,7 @@ public class GameManager : MonoBehaviour {
 
 	static void addPack (Dictionary<string, long> pack, string key, long value) {
 		// A used-up item stays at 0, so the supplies lists can remove its row.
-		pack[key] = System.Math.Max(0, get(pack, key) + value);
+		pack[key] = Math.Max(0, get(pack, key) + value);
 	}
 
 	public void addWoker (string key, long value) {
@@ -232,12 +232,11 @@ public class GameManager : MonoBehaviour {
 		addStoreM(income);
 		if(game.ContainsKey("thieves")) {
 			foreach(string key in new List<string>(stores.Keys)) {
-				long take = Math.Min(stores[key], 10) / 10;
-				if(take > 0) {
-					stores[key] -= take;
+				if(stores[key] >= 10) {
+					stores[key]--;
 					float had;
 					stolen.TryGetValue(key, out had);
-					stolen[key] = had + take;
+					stolen[key] = had + 1;
 				}
 			}
 			save("stores", stores);
