@@ -46,6 +46,9 @@ public class WorldScene : World {
 		tileList = new GameObject[MAP_WIDTH, MAP_HEIGHT];
 		lightMap(curPos.x, curPos.y);
 		plyerhealth = getMaxHealth();
+		// Having reached the world opens healing and the visitors who come from it.
+		if (!GameManager.Instance.game.ContainsKey("world"))
+			GameManager.Instance.setGame("world", 1);
 		setWater(getMaxWater());
 		drawMap();
 	}
@@ -290,11 +293,7 @@ public class WorldScene : World {
 			leave.message = "leaveFight";
 			return;
 		}
-		foreach (string key in foe.buttons.Keys) {
-			NGUIBtn btn = addButton(key, GameManager.Instance.getString(key)).AddComponent<NGUIBtn>();
-			btn.target = eventPopup.gameObject;
-			btn.message = "choose";
-		}
+		eventPopup.showButtons(foe);
 	}
 
 	void showLoot (NGUIBtn btn) {

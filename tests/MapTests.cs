@@ -51,6 +51,7 @@ public class MapTests {
 		Assert.Equal(41, Lit(ws));
 		Assert.True(GameManager.Instance.mask.FindAll(m => (bool)m).Count > 41);
 		Assert.Equal(0, GameManager.Instance.getGame("uncovermap"));
+		Assert.Equal(1, GameManager.Instance.getGame("world"));
 		Assert.Equal("water 20/20\nhp 10/10", Text("Map/Supplies"));
 		Assert.Equal('@', Text("Map/View").Split('\n')[7][7]);
 		Assert.Equal(Color.clear, ws.fovShadow.FoVmap.GetPixel(7, 3));
