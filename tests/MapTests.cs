@@ -28,10 +28,6 @@ public class MapTests {
 		Key(k);
 	}
 
-	static string Text (string path) {
-		return TestGame.Find(path).GetComponent<UILabel>().text;
-	}
-
 	static string Tile (int x, int y) {
 		return (string)GameManager.Instance.map[x + y * World.MAP_WIDTH];
 	}
@@ -41,7 +37,7 @@ public class MapTests {
 	}
 
 	static int Hp () {
-		return int.Parse(Text("Map/Supplies").Split('\n')[1].Split(' ', '/')[1]);
+		return int.Parse(TestGame.Text("Map/Supplies").Split('\n')[1].Split(' ', '/')[1]);
 	}
 
 	[Fact]
@@ -52,8 +48,8 @@ public class MapTests {
 		Assert.True(GameManager.Instance.mask.FindAll(m => (bool)m).Count > 41);
 		Assert.Equal(0, GameManager.Instance.getGame("uncovermap"));
 		Assert.Equal(1, GameManager.Instance.getGame("world"));
-		Assert.Equal("water 20/20\nhp 10/10", Text("Map/Supplies"));
-		Assert.Equal('@', Text("Map/View").Split('\n')[7][7]);
+		Assert.Equal("water 20/20\nhp 10/10", TestGame.Text("Map/Supplies"));
+		Assert.Equal('@', TestGame.Text("Map/View").Split('\n')[7][7]);
 		Assert.Equal(Color.clear, ws.fovShadow.FoVmap.GetPixel(7, 3));
 		int dark = GameManager.Instance.mask.FindIndex(m => !(bool)m);
 		Assert.Equal(Color.black, ws.fovShadow.FoVmap.GetPixel(dark % 15, dark / 15));
@@ -64,14 +60,14 @@ public class MapTests {
 		WorldScene ws = Map(("outfit", "{\"cured meat\":1}"));
 		Key(KeyCode.RightArrow);
 		Assert.Equal(new IVector2(8, 7), World.curPos);
-		Assert.Equal("water 9/10\nhp 10/10\ncured meat 1", Text("Map/Supplies"));
+		Assert.Equal("water 9/10\nhp 10/10\ncured meat 1", TestGame.Text("Map/Supplies"));
 		TestGame.Click("Map/Directions/right");
 		Assert.Equal(0, GameManager.Instance.getOutfit("cured meat"));
-		Assert.Equal("the meat has run out", Text("Map/Notice"));
+		Assert.Equal("the meat has run out", TestGame.Text("Map/Notice"));
 		StepFrom(10, 7, KeyCode.RightArrow);
-		Assert.StartsWith("the grasses are getting thinner.", Text("Map/Notice"));
-		Assert.Equal("water 7/10\nhp 10/10", Text("Map/Supplies"));
-		Assert.Equal("@", Text("Map/View").Split('\n')[7].Substring(11, 1));
+		Assert.StartsWith("the grasses are getting thinner.", TestGame.Text("Map/Notice"));
+		Assert.Equal("water 7/10\nhp 10/10", TestGame.Text("Map/Supplies"));
+		Assert.Equal("@", TestGame.Text("Map/View").Split('\n')[7].Substring(11, 1));
 	}
 
 	[Fact]
@@ -79,9 +75,9 @@ public class MapTests {
 		WorldScene ws = Map(("outfit", "{\"fur\":3}"));
 		ws.water = 1;
 		Key(KeyCode.RightArrow);
-		Assert.Equal("there is no more water", Text("Map/Notice"));
+		Assert.Equal("there is no more water", TestGame.Text("Map/Notice"));
 		Key(KeyCode.RightArrow);
-		Assert.Equal("the thirst becomes unbearable\nstarvation sets in\nthere is no more water", Text("Map/Notice"));
+		Assert.Equal("the thirst becomes unbearable\nstarvation sets in\nthere is no more water", TestGame.Text("Map/Notice"));
 		Assert.False(ws.dead);
 		Key(KeyCode.RightArrow);
 		Assert.True(ws.dead);
@@ -95,18 +91,18 @@ public class MapTests {
 		WorldScene ws = Map(("outfit", "{\"cured meat\":2}"));
 		ws.water = 3;
 		StepFrom(7, 6, KeyCode.UpArrow);
-		Assert.Equal("an outpost", Text(Popup + "Title"));
+		Assert.Equal("an outpost", TestGame.Text(Popup + "Title"));
 		Assert.Equal(10, ws.water);
-		Assert.Equal("a safe place in the wilds.\nwater replenished", Text("Map/Notice"));
+		Assert.Equal("a safe place in the wilds.\nwater replenished", TestGame.Text("Map/Notice"));
 		TestGame.Click(Popup + "Buttons/leave");
 		Key(KeyCode.DownArrow);
 		Key(KeyCode.UpArrow);
 		Assert.Null(GameObject.Find("Map/EventPopup"));
 
 		StepFrom(3, 4, KeyCode.UpArrow);
-		Assert.Equal("a damp cave", Text(Popup + "Title"));
+		Assert.Equal("a damp cave", TestGame.Text(Popup + "Title"));
 		TestGame.Click(Popup + "Buttons/go inside");
-		Assert.StartsWith("not enough torch", Text("Map/Notice"));
+		Assert.StartsWith("not enough torch", TestGame.Text("Map/Notice"));
 		TestGame.Click(Popup + "Buttons/leave");
 
 		StepFrom(10, 3, KeyCode.UpArrow);
@@ -127,12 +123,12 @@ public class MapTests {
 			buttons.Add(b.name);
 		Assert.Equal(new[] { "fists", "bayonet", "rifle", "eat meat", "use meds" }, buttons);
 		TestGame.Click(Popup + "Buttons/rifle");
-		Assert.EndsWith("cave lizard 8/8", Text(Popup + "Text"));
+		Assert.EndsWith("cave lizard 8/8", TestGame.Text(Popup + "Text"));
 		while (GameObject.Find(Popup + "Buttons/continue") == null) {
 			TestGame.Click(Popup + "Buttons/bayonet");
 			EngineHost.Run(2.1f);
 		}
-		Assert.EndsWith("cave lizard 0/8", Text(Popup + "Text"));
+		Assert.EndsWith("cave lizard 0/8", TestGame.Text(Popup + "Text"));
 		TestGame.Click(Popup + "Buttons/loot_scales");
 		Assert.Equal(1, GameManager.Instance.getOutfit("scales"));
 		TestGame.Click(Popup + "Buttons/continue");
@@ -150,7 +146,7 @@ public class MapTests {
 		while (GameObject.Find("Map/EventPopup") == null)
 			Key(moves++ % 2 == 0 ? KeyCode.RightArrow : KeyCode.LeftArrow);
 		Assert.True(moves > 3);
-		Assert.Equal("strange bird", Text(Popup + "Title"));
+		Assert.Equal("strange bird", TestGame.Text(Popup + "Title"));
 		long meat = GameManager.Instance.getOutfit("cured meat");
 		while (Hp() == 10)
 			EngineHost.Run(0.5f);
@@ -195,10 +191,10 @@ public class MapTests {
 		StepFrom(7, 14, KeyCode.RightArrow);
 		Assert.Equal(9, Lit(ws));
 		Assert.True(ws.danger);
-		Assert.Equal("dangerous to be this far from the village without proper protection", Text("Map/Notice"));
+		Assert.Equal("dangerous to be this far from the village without proper protection", TestGame.Text("Map/Notice"));
 		Key(KeyCode.LeftArrow);
 		Assert.False(ws.danger);
-		Assert.StartsWith("safer here", Text("Map/Notice"));
+		Assert.StartsWith("safer here", TestGame.Text("Map/Notice"));
 
 		World.curPos = new IVector2(3, 3);
 		ws.clearDungeon();
@@ -207,7 +203,7 @@ public class MapTests {
 			Assert.Equal("#", Tile(p.x, p.y));
 			Assert.Equal(Color.clear, ws.fovShadow.FoVmap.GetPixel(p.x, p.y));
 		}
-		Assert.Equal("@####", Text("Map/View").Split('\n')[3].Substring(3, 5));
+		Assert.Equal("@####", TestGame.Text("Map/View").Split('\n')[3].Substring(3, 5));
 	}
 
 	[Fact]

@@ -9,10 +9,6 @@ using Xunit;
 public class PvpTests {
 	static GameManager GM { get { return GameManager.Instance; } }
 
-	static string Text (string path) {
-		return TestGame.Find(path).GetComponent<UILabel>().text;
-	}
-
 	static CharStatus Fighter (string name) {
 		return TestGame.Find("battle/" + name).GetComponent<CharStatus>();
 	}
@@ -47,20 +43,20 @@ public class PvpTests {
 		TestGame.Start("PvP");
 
 		Assert.Equal(30, TestGame.Find("playerTable").transform.childCount);
-		Assert.Equal("medusa", Text("playerInfo/name"));
-		Assert.Equal("3 wins, 1 loss", Text("me/history"));
+		Assert.Equal("medusa", TestGame.Text("playerInfo/name"));
+		Assert.Equal("3 wins, 1 loss", TestGame.Text("me/history"));
 		// crystals became goldnum, wood went back to the stores, the swords were topped up in the
 		// stores and one unpacked for the weight (12 of 10)
 		Assert.Equal(2, GM.getGame("goldnum"));
 		Assert.Equal(8, GM.getStore("wood"));
 		Assert.Equal("{\"iron sword\":3}", EncryptedPlayerPrefs.GetString("pvpitems"));
 		Assert.Equal(4, GM.getStore("iron sword"));
-		Assert.Equal("3", Text("iron sword/name/num"));
-		Assert.Equal("1", Text("iron sword/child/available/Num"));
-		Assert.Equal("free\n1/10", Text("outfitfree"));
+		Assert.Equal("3", TestGame.Text("iron sword/name/num"));
+		Assert.Equal("1", TestGame.Text("iron sword/child/available/Num"));
+		Assert.Equal("free\n1/10", TestGame.Text("outfitfree"));
 
 		TestGame.Click("char_5/Image");
-		Assert.Equal("golem", Text("playerInfo/name"));
+		Assert.Equal("golem", TestGame.Text("playerInfo/name"));
 		Assert.Contains("\"pvpchar\":4", EncryptedPlayerPrefs.GetString("game"));
 
 		EngineHost.Run(OutsideTap.workdelay);
@@ -76,7 +72,7 @@ public class PvpTests {
 		string[] c = clicks.Split(','), n = counts.Split(',');
 		for (int i = 0; i < c.Length; i++) {
 			TestGame.Click(item + "/child/updown/" + c[i]);
-			Assert.Equal(n[i], Text(item + "/name/num"));
+			Assert.Equal(n[i], TestGame.Text(item + "/name/num"));
 			Assert.Equal(long.Parse(n[i]), GM.getPvpitems(item));
 		}
 	}
@@ -93,14 +89,14 @@ public class PvpTests {
 		EngineHost.Frame();
 
 		// the bot answered: a ready popup with both sides and the countdown
-		Assert.Equal("masked devil", Text("ReadyPopup/Child/player/name"));
-		string bot = Text("ReadyPopup/Child/other/name");
+		Assert.Equal("masked devil", TestGame.Text("ReadyPopup/Child/player/name"));
+		string bot = TestGame.Text("ReadyPopup/Child/other/name");
 		Assert.Null(GameObject.Find("Robby/Waiting"));
-		Assert.Equal("3", Text("CountLabel"));
+		Assert.Equal("3", TestGame.Text("CountLabel"));
 		EngineHost.Run(4f);
 
 		Assert.Null(GameObject.Find("Robby"));
-		Assert.Equal(bot, Text("battle/enemy/name"));
+		Assert.Equal(bot, TestGame.Text("battle/enemy/name"));
 		Assert.InRange(Fighter("enemy").maxHp, 40, 120);
 		Assert.Equal(new[] { "fists", "rifle", "eat", "meds" }, TestGame.Find("combatPopUp/Child/buttons").GetComponentsInChildren<CoolingBtn>().Select(b => b.name));
 		Assert.Equal(0, GM.getStore("rifle"));
@@ -113,9 +109,9 @@ public class PvpTests {
 		EngineHost.Run(5f);
 		CharStatus me = Fighter("wanderer");
 		Assert.True(me.hp < 80, "the bot never hit");
-		Assert.Equal(Mathf.Floor(me.hp) + "/80", Text("wanderer/HP/text"));
+		Assert.Equal(Mathf.Floor(me.hp) + "/80", TestGame.Text("wanderer/HP/text"));
 		Assert.Equal(me.hp / 80, TestGame.Find("wanderer/HP").GetComponent<HealthBar>().fillAmount);
-		Assert.Equal("hp " + Mathf.Floor(me.hp) + "/80", Text("healthCounter"));
+		Assert.Equal("hp " + Mathf.Floor(me.hp) + "/80", TestGame.Text("healthCounter"));
 
 		float hp = me.hp;
 		TestGame.Click("buttons/eat");
@@ -149,7 +145,7 @@ public class PvpTests {
 		Assert.Equal(1, GM.getStore("teeth"));
 		Assert.Equal("{\"bullets\":5}", EncryptedPlayerPrefs.GetString("pvpitems"));
 		Assert.True(scene == null);
-		Assert.Equal("5", Text("bullets/name/num"));
+		Assert.Equal("5", TestGame.Text("bullets/name/num"));
 	}
 
 	[Theory]
@@ -173,7 +169,7 @@ public class PvpTests {
 
 		Assert.Equal(2, GM.getGame("loss"));
 		Assert.True(Printed("native: leader5 8"));
-		Assert.Equal("the world darkens", Text("toast"));
+		Assert.Equal("the world darkens", TestGame.Text("toast"));
 		Assert.Equal("{}", EncryptedPlayerPrefs.GetString("pvpitems"));
 		Assert.Equal(3, GM.getStore("bullets"));
 		// while the scene fades out, further blows or pauses count no second loss
@@ -182,7 +178,7 @@ public class PvpTests {
 		EngineHost.Run(3.1f);
 		Assert.Equal(2, GM.getGame("loss"));
 		Assert.True(scene == null);
-		Assert.Equal("2 wins, 2 loss", Text("me/history"));
+		Assert.Equal("2 wins, 2 loss", TestGame.Text("me/history"));
 	}
 
 	[Fact]
@@ -202,26 +198,26 @@ public class PvpTests {
 	[Fact]
 	public void Messages_ReadyAttackHealAndStun () {
 		Fight("{}", 50);
-		Assert.Equal("rival", Text("battle/enemy/name"));
-		Assert.Equal("50/50", Text("enemy/HP/text"));
+		Assert.Equal("rival", TestGame.Text("battle/enemy/name"));
+		Assert.Equal("50/50", TestGame.Text("enemy/HP/text"));
 		CharStatus me = Fighter("wanderer");
 
 		GM.FromNative("attack|fists|-1");
 		EngineHost.Run(0.3f);
 		Assert.Equal(10, me.hp);
-		Assert.Equal("miss", Text("wanderer/floatText(Clone)"));
+		Assert.Equal("miss", TestGame.Text("wanderer/floatText(Clone)"));
 
 		GM.FromNative("attack|iron sword|4");
 		EngineHost.Run(0.3f);
 		Assert.Equal(6, me.hp);
-		Assert.Equal("6/10", Text("wanderer/HP/text"));
-		Assert.Equal("hp 6/10", Text("healthCounter"));
+		Assert.Equal("6/10", TestGame.Text("wanderer/HP/text"));
+		Assert.Equal("hp 6/10", TestGame.Text("healthCounter"));
 
 		// a heal is capped at the opponent's HP of the ready message
 		Fighter("enemy").hp = 20;
 		GM.FromNative("pvphp|70|20");
 		Assert.Equal(50, Fighter("enemy").hp);
-		Assert.Equal("+20", Text("enemy/floatText(Clone)"));
+		Assert.Equal("+20", TestGame.Text("enemy/floatText(Clone)"));
 
 		// a bola that hits (0 damage) stuns for 3 s: no attack meanwhile
 		GM.FromNative("attack|bola|0");
@@ -248,8 +244,8 @@ public class PvpTests {
 		TestGame.Click("buttons/loot_teeth");
 		Assert.Equal(0, GM.getPvpitems("teeth"));
 		// the fewest of each other item that free the 0.75 missing: 8 bullets, 2 bolas
-		Assert.Equal("bullets x8", Text("dropMenu/Child/menu/SubPanel/Table/bullets/Label"));
-		Assert.Equal("bola x2", Text("Table/bola/Label"));
+		Assert.Equal("bullets x8", TestGame.Text("dropMenu/Child/menu/SubPanel/Table/bullets/Label"));
+		Assert.Equal("bola x2", TestGame.Text("Table/bola/Label"));
 		TestGame.Click("dropMenu/Child/Title/CloseBtn");
 		Assert.Null(GameObject.Find("dropMenu"));
 

@@ -22,10 +22,6 @@ public class SpaceTests {
 		return layer.Cast<Transform>().Count(t => t.name == name && t.gameObject.activeSelf);
 	}
 
-	static string Text (string path) {
-		return TestGame.Find(path).GetComponent<UILabel>().text;
-	}
-
 	static int Printed (string line) {
 		return EngineHost.Printed.Count(p => p.StartsWith(line));
 	}
@@ -77,7 +73,7 @@ public class SpaceTests {
 		Assert.True(meteos > 3);
 		Assert.True(wave >= 2);
 		Assert.Equal(1, space.BgLayer.bgindex);
-		Assert.Equal("Goblin Island", Text(Hud + "Title"));
+		Assert.Equal("Goblin Island", TestGame.Text(Hud + "Title"));
 		Assert.NotNull(GameObject.Find("Camera/Space/BgLayer/island"));
 		Assert.Null(GameObject.Find("Camera/Space/BgLayer/forest"));
 		Assert.True(-space.BgLayer.transform.localPosition.y > 9000);
@@ -88,18 +84,18 @@ public class SpaceTests {
 		Fly("{\"goldnum\":12}");
 		Hit();
 		Assert.Equal(0, Time.timeScale);
-		Assert.Equal("12", Text(Revive + "GoldNum"));
-		Assert.Equal("5", Text(Revive + "revive/image/costNum"));
+		Assert.Equal("12", TestGame.Text(Revive + "GoldNum"));
+		Assert.Equal("5", TestGame.Text(Revive + "revive/image/costNum"));
 		TestGame.Click(Revive + "revive");
 		Assert.Equal(7, GM.getGame("goldnum"));
 		Assert.Equal(1, Time.timeScale);
 		Assert.Null(GameObject.Find(Hud + "revivePopup"));
 
 		Hit();
-		Assert.Equal("7", Text(Revive + "revive/image/costNum"));
+		Assert.Equal("7", TestGame.Text(Revive + "revive/image/costNum"));
 		TestGame.Click(Revive + "revive");
 		Hit();
-		Assert.Equal("10", Text(Revive + "revive/image/costNum"));
+		Assert.Equal("10", TestGame.Text(Revive + "revive/image/costNum"));
 		TestGame.Click(Revive + "revive");
 		Assert.Equal(0, GM.getGame("goldnum"));
 		TestGame.Click(Hud + "YesNoPopUp/Child/yes");
@@ -173,7 +169,7 @@ public class SpaceTests {
 		GM.debugMode = true;
 		EngineHost.Run(245f);
 		Assert.True(Space.done);
-		Assert.StartsWith("score for this game ", Text("Camera/Space/Ending/Score"));
+		Assert.StartsWith("score for this game ", TestGame.Text("Camera/Space/Ending/Score"));
 		Assert.Equal(1, Printed("native: leader4 "));
 		EngineHost.Run(20f);
 		Assert.True(Space.battle.localPosition.y > -1800);
@@ -193,7 +189,7 @@ public class SpaceTests {
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Frame();
 		Assert.Equal(0, Time.timeScale);
-		Assert.StartsWith("Do you want", Text("Camera/gotoPreviousPopUp/Child/Label"));
+		Assert.StartsWith("Do you want", TestGame.Text("Camera/gotoPreviousPopUp/Child/Label"));
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Frame();
 		EngineHost.Frame();

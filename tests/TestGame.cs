@@ -26,6 +26,10 @@ public static class TestGame {
 		return go;
 	}
 
+	public static string Text (string path) {
+		return Find(path).GetComponent<UILabel>().text;
+	}
+
 	public static void Click (string path) {
 		EngineHost.Click(Find(path));
 		EngineHost.Frame();

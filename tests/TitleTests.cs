@@ -9,10 +9,6 @@ using Xunit;
 public class TitleTests {
 	static GameManager GM { get { return GameManager.Instance; } }
 
-	static string Text (string path) {
-		return TestGame.Find(path).GetComponent<UILabel>().text;
-	}
-
 	static bool Shown (string path) {
 		return GameObject.Find(path) != null;
 	}
@@ -89,10 +85,10 @@ public class TitleTests {
 		TestGame.Start("Title");
 		TestGame.Click("Title/Settings");
 		Splash splash = TestGame.Find("Title").GetComponent<Splash>();
-		Assert.Equal("42", Text("settingPopup/child/GoldNum"));
+		Assert.Equal("42", TestGame.Text("settingPopup/child/GoldNum"));
 		Assert.Same(splash.SoundOff, splash.music2DSprite.sprite2D);
 		Assert.Same(splash.SoundOn, splash.effect2DSprite.sprite2D);
-		Assert.Equal("english", Text("Table/Launguage"));
+		Assert.Equal("english", TestGame.Text("Table/Launguage"));
 		TestGame.Click("Table/Music");
 		Assert.Equal(1, GM.getGame("music"));
 		Assert.False(GM.BgAudio.mute);
@@ -113,7 +109,7 @@ public class TitleTests {
 		Assert.False(Shown("settingPopup"));
 		Assert.Equal(18, GM.getGame("Launguage"));
 		TestGame.Click("Title/Settings");
-		Assert.Equal("Magyar", Text("Table/Launguage"));
+		Assert.Equal("Magyar", TestGame.Text("Table/Launguage"));
 	}
 
 	[Fact]
@@ -122,8 +118,8 @@ public class TitleTests {
 		TestGame.Start("Title");
 		TestGame.Click("Title/Settings");
 		TestGame.Click("Table/remove_ads");
-		Assert.Equal("150", Text("remove_ad_popup/Child/GoldNum"));
-		Assert.Equal("100", Text("remove_ad_popup/Child/yes/image/costNum"));
+		Assert.Equal("150", TestGame.Text("remove_ad_popup/Child/GoldNum"));
+		Assert.Equal("100", TestGame.Text("remove_ad_popup/Child/yes/image/costNum"));
 		TestGame.Click("remove_ad_popup/Child/yes");
 		EngineHost.Run(0.1f);
 		Assert.Equal(50, GM.getGame("goldnum"));
@@ -137,7 +133,7 @@ public class TitleTests {
 		TestGame.Click("Table/remove_ads");
 		TestGame.Click("remove_ad_popup/Child/yes");
 		Assert.Equal(99, GM.getGame("goldnum"));
-		Assert.Equal("not enough crystals. Do you want to buy crystals?", Text("Title/YesNoPopUp/Child/Label"));
+		Assert.Equal("not enough crystals. Do you want to buy crystals?", TestGame.Text("Title/YesNoPopUp/Child/Label"));
 		Assert.Equal(24, TestGame.Find("Title/YesNoPopUp").GetComponent<UIPanel>().depth);
 		TestGame.Click("YesNoPopUp/Child/yes");
 		Assert.False(TestGame.Find("Title/Shop_Popup").GetComponent<Shop>().MaterialFirst);
@@ -149,8 +145,8 @@ public class TitleTests {
 		TestGame.Fresh();
 		TestGame.Start("Title");
 		TestGame.Click("Title/tutorial");
-		Assert.Equal("[db3311]boxer : \n[ffffff]punches do more damage", Text("perks/child/boxer"));
-		Assert.Equal("[db3311]mind reading : \n[ffffff]can read enemy's attack", Text("perks/child/mind reading"));
+		Assert.Equal("[db3311]boxer : \n[ffffff]punches do more damage", TestGame.Text("perks/child/boxer"));
+		Assert.Equal("[db3311]mind reading : \n[ffffff]can read enemy's attack", TestGame.Text("perks/child/mind reading"));
 		TestGame.Click("tutorialpopup/child/close");
 		Assert.False(Shown("tutorialpopup"));
 	}
@@ -184,7 +180,7 @@ public class TitleTests {
 		TestGame.Click("Table/Debug");
 		Assert.True(GM.debugMode);
 		Assert.Equal(20, GM.highstage);
-		Assert.Equal("On", Text("Debug/DebugText"));
+		Assert.Equal("On", TestGame.Text("Debug/DebugText"));
 		TestGame.Start("Title");
 		Assert.True(Shown("Title/World") && Shown("Title/Space") && Shown("Title/DebugMark"));
 		TestGame.Click("Title/MultiPlay");
@@ -203,7 +199,7 @@ public class TitleTests {
 		Escape();
 		Assert.False(Shown("tutorialpopup"));
 		Escape();
-		Assert.Equal("Do you want to quit the game?", Text("Camera/quitPopUp/Child/Label"));
+		Assert.Equal("Do you want to quit the game?", TestGame.Text("Camera/quitPopUp/Child/Label"));
 		Escape();
 		Assert.False(Shown("quitPopUp"));
 		Escape();
@@ -237,17 +233,17 @@ public class TitleTests {
 		TestGame.Click("Coupon/ok");
 		Reply();
 		Assert.Equal(105, GM.getGame("goldnum"));
-		Assert.Equal("105", Text("settingPopup/child/GoldNum"));
+		Assert.Equal("105", TestGame.Text("settingPopup/child/GoldNum"));
 		Assert.Equal("", code.value);
 		code.value = "WELCOME100";
 		TestGame.Click("Coupon/ok");
 		Reply();
 		Assert.Equal(105, GM.getGame("goldnum"));
-		Assert.Equal("CouponAlreadyRedeemed", Text("errorPopup/Child/text"));
+		Assert.Equal("CouponAlreadyRedeemed", TestGame.Text("errorPopup/Child/text"));
 		code.value = "NOSUCHCODE";
 		TestGame.Click("Coupon/ok");
 		Reply();
-		Assert.Equal("CouponCodeNotFound", Text("errorPopup/Child/text"));
+		Assert.Equal("CouponCodeNotFound", TestGame.Text("errorPopup/Child/text"));
 		PlayFabServer.Stop();
 	}
 
@@ -260,12 +256,12 @@ public class TitleTests {
 		TestGame.Click("Table/import");
 		TestGame.Click("Camera/YesNoPopUp/Child/yes");
 		Reply();
-		Assert.Equal("no data", Text("errorPopup/Child/text"));
+		Assert.Equal("no data", TestGame.Text("errorPopup/Child/text"));
 		Escape();
 		TestGame.Click("Table/export");
 		TestGame.Click("Camera/YesNoPopUp/Child/yes");
 		Reply();
-		Assert.Equal("save", Text("errorPopup/Child/text"));
+		Assert.Equal("save", TestGame.Text("errorPopup/Child/text"));
 		Assert.Contains("wood", File.ReadAllText(file));
 
 		File.WriteAllText(file, File.ReadAllText(file).Replace("\"data\": {", "\"data\": {\"map1\": \"[1]\", \"mask1\": \"[true]\","));

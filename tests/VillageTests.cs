@@ -16,10 +16,6 @@ public class VillageTests {
 		TestGame.Start("Game");
 	}
 
-	static string Text (string path) {
-		return TestGame.Find(path).GetComponent<UILabel>().text;
-	}
-
 	static void Click (string path, float wait = 0) {
 		TestGame.Click(path);
 		EngineHost.Run(wait);
@@ -61,15 +57,15 @@ public class VillageTests {
 		Path(("stores", "{\"cured meat\":25,\"bullets\":3,\"l armour\":1}"));
 		Click("suppliesBtn", 1);
 		Assert.Equal(518, TestGame.Find("SuppliesView").transform.localPosition.y);
-		Assert.Equal("leather", Text(Table + "armour/name/num"));
-		Assert.Equal(World.getMaxWater().ToString(), Text(Table + "water/name/num"));
-		Assert.Equal("1", Text(Table + "cured meat/child/weight/Num"));
-		Assert.Equal("25", Text(Table + "cured meat/child/available/Num"));
-		Assert.Equal("0.1", Text(Table + "bullets/child/weight/Num"));
+		Assert.Equal("leather", TestGame.Text(Table + "armour/name/num"));
+		Assert.Equal(World.getMaxWater().ToString(), TestGame.Text(Table + "water/name/num"));
+		Assert.Equal("1", TestGame.Text(Table + "cured meat/child/weight/Num"));
+		Assert.Equal("25", TestGame.Text(Table + "cured meat/child/available/Num"));
+		Assert.Equal("0.1", TestGame.Text(Table + "bullets/child/weight/Num"));
 
 		Click(Table + "cured meat/child/updown/10+");
-		Assert.Equal("free\n0/10", Text("SuppliesView/free"));
-		Assert.Equal("15", Text(Table + "cured meat/child/available/Num"));
+		Assert.Equal("free\n0/10", TestGame.Text("SuppliesView/free"));
+		Assert.Equal("15", TestGame.Text(Table + "cured meat/child/available/Num"));
 		Click(Table + "cured meat/child/updown/+");      // no space left
 		Click(Table + "bullets/child/updown/10+");       // only 3 in store
 		Assert.Equal(10, gm.getOutfit("cured meat"));
@@ -79,7 +75,7 @@ public class VillageTests {
 		Click(Table + "bullets/child/updown/+");
 		Assert.Equal(9, gm.getOutfit("cured meat"));
 		Assert.Equal(1, gm.getOutfit("bullets"));
-		Assert.Equal("free\n0/10", Text("SuppliesView/free"));
+		Assert.Equal("free\n0/10", TestGame.Text("SuppliesView/free"));
 
 		Click("suppliesBtn", 1);
 		Assert.Null(GameObject.Find("SuppliesView"));
@@ -92,24 +88,24 @@ public class VillageTests {
 		Path(("game", "{\"temperature\":5,\"attack power\":20,\"attack speed\":49,\"goldnum\":5,\"fatigue\":2,\"world\":1}"),
 			("stores", "{\"red stone\":100,\"meat\":1000,\"fur\":1000,\"wood\":1000}"), ("buildings", "{\"training camp\":1}"));
 		Click("trainingBtn", 1);
-		Assert.Equal("x 2.19", Text("TrainingView/stat/attack power/Num"));
-		Assert.Equal("7", Text(Row + "attack power/child/DpTable/red stone/Num"));
-		Assert.Equal("132", Text(Row + "attack power/child/DpTable/meat/Num"));
+		Assert.Equal("x 2.19", TestGame.Text("TrainingView/stat/attack power/Num"));
+		Assert.Equal("7", TestGame.Text(Row + "attack power/child/DpTable/red stone/Num"));
+		Assert.Equal("132", TestGame.Text(Row + "attack power/child/DpTable/meat/Num"));
 		Click(Row + "attack power/child/Btn");
 		Assert.Equal(21, gm.getGame("attack power"));
 		Assert.Equal(93, gm.getStore("red stone"));
 		Assert.Equal(868, gm.getStore("meat"));
-		Assert.Equal("1", Text(Row + "attack power/child/DpTable/goldnum/Num"));
+		Assert.Equal("1", TestGame.Text(Row + "attack power/child/DpTable/goldnum/Num"));
 
 		// Past level 20 crystals are paid too, and only once every row is covered.
 		Click(Row + "attack speed/child/Btn");
 		Assert.Equal(50, gm.getGame("attack speed"));
-		Assert.Equal("Max", Text(Row + "attack speed/name/num"));
+		Assert.Equal("Max", TestGame.Text(Row + "attack speed/name/num"));
 		Assert.Equal(1, gm.getGame("goldnum"));
 		Click(Row + "attack speed/child/Btn");
 		gm.addStore("meat", -800);
 		Click(Row + "attack power/child/Btn");
-		Assert.Equal("not enough meat", Text("Game/Notice"));
+		Assert.Equal("not enough meat", TestGame.Text("Game/Notice"));
 		Assert.Equal(1, gm.getGame("goldnum"));
 		Assert.Equal(50, gm.getGame("attack speed"));
 		Assert.Equal(21, gm.getGame("attack power"));
@@ -124,7 +120,7 @@ public class VillageTests {
 
 		gm.setGame("temperature", 1);
 		Click(Row + "attack power/child/Btn");
-		Assert.Equal("builder just shivers", Text("Game/Notice"));
+		Assert.Equal("builder just shivers", TestGame.Text("Game/Notice"));
 		Assert.Equal(21, gm.getGame("attack power"));
 
 		Click("TrainingView/Title/CloseBtn", 1);
@@ -134,7 +130,7 @@ public class VillageTests {
 		Assert.Equal(1, gm.getGame("fatigue"));
 		Assert.Equal(500, gm.getStore("wood"));
 		Assert.Equal(77, gm.getStore("fur"));
-		Assert.Equal("- 1", Text("HealingView/Frame/Panel/Table/fatigue/name/num"));
+		Assert.Equal("- 1", TestGame.Text("HealingView/Frame/Panel/Table/fatigue/name/num"));
 	}
 
 	[Fact]
@@ -171,7 +167,7 @@ public class VillageTests {
 			Popup.endEvent();
 			Scene.startEvent();
 		}
-		Assert.Equal("a nomad arrives, looking to trade", Text("Game/Notice"));
+		Assert.Equal("a nomad arrives, looking to trade", TestGame.Text("Game/Notice"));
 		Click("EventPopup/Buttons/buy compass");
 		Assert.Equal(1, gm.getStore("compass"));
 		Assert.Equal(50, gm.getStore("fur"));
@@ -195,7 +191,7 @@ public class VillageTests {
 		Assert.Equal(100, gm.getStore("wood"));
 		EngineHost.Run(2);
 		Assert.Equal(400, gm.getStore("wood"));
-		Assert.Equal("the mysterious wanderer returns, cart piled high with wood.", Text("Game/Notice"));
+		Assert.Equal("the mysterious wanderer returns, cart piled high with wood.", TestGame.Text("Game/Notice"));
 	}
 
 	// Only the one Outside event the save allows starts on the Outside tab.
@@ -211,7 +207,7 @@ public class VillageTests {
 	public void OutsideEventsRunWithTheirEffects () {
 		Assert.Equal("A Ruined Trap", Outside(("buildings", "{\"trap\":10}")).currentEvent.title);
 		Assert.InRange(gm.getBuilding("trap"), 5, 9);
-		Assert.Equal("some traps have been destroyed", Text("Game/Notice"));
+		Assert.Equal("some traps have been destroyed", TestGame.Text("Game/Notice"));
 
 		Assert.Equal("Fire", Outside(("buildings", "{\"hut\":31}"), ("stores", "{\"wood\":20000}"),
 			("game", "{\"population\":10}"), ("workers", "{\"gatherer\":5,\"hunter\":4}")).currentEvent.title);
@@ -240,7 +236,7 @@ public class VillageTests {
 		EventPopup popup = Popup;
 		popup.startEvent(new EventsRoom().Room[0]);
 		Click("EventPopup/Buttons/buy compass");
-		Assert.Equal("not enough fur", Text("Game/Notice"));
+		Assert.Equal("not enough fur", TestGame.Text("Game/Notice"));
 		Assert.Equal(30, gm.getStore("fur"));
 		Click("EventPopup/Buttons/buy teeth");
 		Assert.Equal(10, gm.getStore("fur"));
