@@ -150,11 +150,8 @@ public class GameManager : MonoBehaviour {
 		return get(stores, key);
 	}
 
-	/// <summary>
-	/// A store never goes below zero.
-	/// </summary>
 	public void addStore (string key, long value) {
-		stores[key] = Math.Max(0, getStore(key) + value);
+		stores[key] = getStore(key) + value;
 		save("stores", stores);
 	}
 
@@ -163,7 +160,7 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public void addStoreM (Dictionary<string, float> list) {
 		foreach(KeyValuePair<string, float> kv in list)
-			stores[kv.Key] = Math.Max(0, getStore(kv.Key) + (long)Math.Round(kv.Value));
+			stores[kv.Key] = getStore(kv.Key) + (long)Math.Round(kv.Value);
 		save("stores", stores);
 	}
 

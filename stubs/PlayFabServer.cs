@@ -11,8 +11,8 @@ using System.Text.Json.Nodes;
 using System.Threading;
 
 public static class PlayFabServer {
-	// Written when the data file does not exist: each coupon code grants one item id, once.
-	const string Seed = "{\"coupons\":{\"WELCOME100\":\"seldarixfree_100\",\"CRYSTAL50\":\"seldarixfree_50\",\"BONUS500\":\"seldarixfree_500\"},\"redeemed\":[],\"data\":{}}";
+	// Written when the data file does not exist. The operator adds coupons under "coupons": each code grants one item id, once.
+	const string Seed = "{\"coupons\":{},\"redeemed\":[],\"data\":{}}";
 
 	static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, WriteIndented = true };
 	static HttpListener listener;

@@ -13,9 +13,11 @@ public class TitleTests {
 		return GameObject.Find(path) != null;
 	}
 
-	/// <summary>The PlayFab stand-in on a fresh (seeded) data file, reached through the redirect.</summary>
-	static string PlayFab () {
+	/// <summary>The PlayFab stand-in on a new data file (state, or the stand-in's empty one), reached through the redirect.</summary>
+	static string PlayFab (string state = null) {
 		string file = Path.Combine(Path.GetTempPath(), "playfab-" + Guid.NewGuid().ToString("N") + ".json");
+		if (state != null)
+			File.WriteAllText(file, state);
 		EngineHost.Redirects["playfabapi.com"] = PlayFabServer.Start(file);
 		return file;
 	}
@@ -221,7 +223,7 @@ public class TitleTests {
 	[Fact]
 	public void CouponGoesToPlayFabGoodOnesPayOnceOthersShowTheError () {
 		TestGame.Fresh(("game", "{\"goldnum\":5}"));
-		PlayFab();
+		PlayFab("{\"coupons\":{\"WELCOME100\":\"seldarixfree_100\"},\"redeemed\":[],\"data\":{}}");
 		TestGame.Start("Title");
 		TestGame.Click("Title/Settings");
 		UIInput code = TestGame.Find("Coupon/code").GetComponent<UIInput>();

@@ -10,7 +10,7 @@ using UnityEngine;
 namespace Holoville.HOTween {
 	public enum EaseType { Linear, EaseInQuad, EaseInCirc, EaseOutBack, EaseOutBounce }
 
-	public enum PathType { Linear, Curved }
+	public enum PathType { Curved }
 
 	public static class HOTween {
 		static readonly List<Tweener> tweens = new List<Tweener>();
@@ -120,7 +120,7 @@ namespace Holoville.HOTween.Plugins {
 	public class PlugVector3Path {
 		internal readonly Vector3[] path;
 
-		public PlugVector3Path (Vector3[] p_path, PathType p_type = PathType.Curved) {
+		public PlugVector3Path (Vector3[] p_path, PathType p_type) {
 			path = p_path;
 		}
 

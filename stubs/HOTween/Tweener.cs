@@ -82,9 +82,6 @@ namespace Holoville.HOTween {
 			} else if (start is Vector3 v) {
 				Vector3 e = p.relative ? v + (Vector3)p.end : (Vector3)p.end;
 				value = f => v + (e - v) * f;
-			} else if (start is Color c) {
-				Color e = p.relative ? c + (Color)p.end : (Color)p.end;
-				value = f => c + (e - c) * f;
 			} else {
 				double s = Convert.ToDouble(start);
 				double e = Convert.ToDouble(p.end) + (p.relative ? s : 0d);

@@ -12,7 +12,6 @@ namespace UnityEngine {
 		public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static Dictionary<string, string> Redirects = new Dictionary<string, string>();
 		public static List<string> Printed = new List<string>();
-		public static Action<string> Output = Console.WriteLine;
 		public static bool QuitRequested;
 		public static string CurrentScene = "";
 
@@ -54,7 +53,7 @@ namespace UnityEngine {
 		public static void Click (GameObject go) { go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); }
 		public static void Print (string line) {
 			Printed.Add(line);
-			Output?.Invoke(line);
+			Console.WriteLine(line);
 		}
 
 		/// <summary>Sends OnApplicationPause(paused) to every component on an active object.</summary>

@@ -36,7 +36,6 @@ namespace UnityEngine {
 
 		public static void SetString (string key, string value) { Set(key, value); }
 		public static void SetFloat (string key, float value) { Set(key, value); }
-		public static string GetString (string key) { return GetString(key, ""); }
 		public static string GetString (string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static float GetFloat (string key) { return GetFloat(key, 0f); }
 		public static float GetFloat (string key, float defaultValue) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }

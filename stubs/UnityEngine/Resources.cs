@@ -1,5 +1,5 @@
 // Stands in for the Unity engine's Resources and asset types: prefabs from templates the host registers,
-// TextAssets read from EngineHost.ResourcesPath, blank placeholders for art (AudioClip, Sprite); Texture2D.
+// TextAssets read from EngineHost.ResourcesPath, blank placeholders for art loaded by type (AudioClip, Sprite); Texture2D.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,27 +9,17 @@ namespace UnityEngine {
 	public static class Resources {
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		public static Object Load (string path) { return Load(path, typeof(Object)); }
+		/// <summary>A prefab the host registered, or null as in Unity.</summary>
+		public static Object Load (string path) {
+			return EngineHost.prefabs.TryGetValue(path, out Func<GameObject> build) ? Template(path, build) : null;
+		}
 		public static Object Load (string path, Type systemTypeInstance) {
-			Type type = systemTypeInstance;
-			if (EngineHost.prefabs.TryGetValue(path, out Func<GameObject> build) && type.IsAssignableFrom(typeof(GameObject)))
-				return Template(path, build);
-			if (type == typeof(TextAsset) || type == typeof(Object)) {
-				TextAsset text = LoadText(path);
-				if (text != null || type == typeof(TextAsset))
-					return text;
-				type = typeof(GameObject);
-			}
-			string key = path + "|" + type.FullName;
+			if (systemTypeInstance == typeof(TextAsset))
+				return LoadText(path);
+			string key = path + "|" + systemTypeInstance.FullName;
 			if (cache.TryGetValue(key, out Object found))
 				return found;
-			Object blank;
-			EngineHost.assetDepth++;
-			try {
-				blank = type == typeof(GameObject) ? new GameObject(path) : (Object)Activator.CreateInstance(type, true);
-			} finally {
-				EngineHost.assetDepth--;
-			}
+			Object blank = (Object)Activator.CreateInstance(systemTypeInstance, true);
 			blank.name = path;
 			cache[key] = blank;
 			return blank;
