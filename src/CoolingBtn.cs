@@ -36,6 +36,10 @@ public class CoolingBtn : MonoBehaviour {
 		readyAt = Time.time;
 	}
 
+	public void startCooldown () {
+		readyAt = Time.time + cooltime;
+	}
+
 	void OnClick () {
 		if(disabled || Time.time < readyAt)
 			return;
@@ -43,7 +47,7 @@ public class CoolingBtn : MonoBehaviour {
 		if(weaponButton && btn_sound != null)
 			GameManager.Instance.Effect_sound(btn_sound);
 		// The cooldown starts before the message, so the receiver may clear it.
-		readyAt = Time.time + cooltime;
+		startCooldown();
 		target.SendMessage(message, gameObject);
 	}
 

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Holoville.HOTween;
 
 /// <summary>
 /// The Game scene: shows the panel of the active module (Path after the map, Ship after the sky,
-/// else Room), switches it on tab clicks, shows notices and now and then starts an available event.
+/// else Room), switches it on tab clicks, shows notices, runs the work cycle and now and then starts
+/// an available event.
 /// </summary>
 public class GameScene : MonoBehaviour {
 	public GameObject panels;
@@ -24,6 +26,8 @@ public class GameScene : MonoBehaviour {
 		events.AddRange(outside.Outside);
 		events.AddRange(outside.Global);
 		Invoke("startEvent", UnityEngine.Random.Range(30f, 60f));
+		// Each cycle of OutsideTap.workdelay brings the village's income while this scene is open.
+		HOTween.To(transform, OutsideTap.workdelay, new TweenParms().Prop("localPosition", transform.localPosition).Loops(-1).OnStepComplete(() => GameManager.Instance.updateVillageIncome()));
 	}
 
 	void OnTabClick (GameObject tab) {

@@ -81,11 +81,6 @@ public class PathTap : MonoBehaviour {
       DEATH_COOLDOWN = DEATH_COOLDOWN / 30;
     }
     EmbarkBtn.cooltime = DEATH_COOLDOWN;
-    // Embarking needs at least one cured meat packed; updateOutfitting re-enables the button once
-    // some is added.
-    if (GameManager.Instance.getOutfit("cured meat") <= 0) {
-      EmbarkBtn.setDisable(true);
-		}
     // The first-embark hint is shown only until cured meat has been packed once, which sets
     // firstembark.
     if(GameManager.Instance.game.ContainsKey("firstembark")) {
@@ -157,6 +152,11 @@ public class PathTap : MonoBehaviour {
         }
       }
     }
+    // Embarking needs at least one cured meat packed; updateOutfitting re-enables the button once
+    // some is added.
+    if (GameManager.Instance.getOutfit("cured meat") <= 0) {
+      EmbarkBtn.setDisable(true);
+		}
     if(UpdateOutfit) {
       // The outfit is saved only when this method changed it, so merely opening the screen never
       // rewrites the stored value.

@@ -176,8 +176,8 @@ public class WorldScene : World {
 	}
 
 	/// <summary>
-	/// From the event popup: a scene with an enemy. The popup's buttons become the pack's weapons,
-	/// meat and meds; the enemy strikes every attackDelay seconds.
+	/// From the event popup: a scene with an enemy. The popup's buttons become the pack's weapons
+	/// (cooling faster with attack speed), meat and meds; the enemy strikes every attackDelay seconds.
 	/// </summary>
 	void startCombat (scenesParam sp) {
 		foe = sp;
@@ -186,7 +186,7 @@ public class WorldScene : World {
 		stunnedUntil = 0;
 		foreach (KeyValuePair<string, weaponParam> w in Weapons) {
 			if (w.Key == "fists" || GameManager.Instance.getOutfit(w.Key) > 0)
-				fightButton(w.Key, "useWeapon", w.Value.cooldown / (w.Value.type == "unarmed" && perk("unarmed master") ? 2 : 1));
+				fightButton(w.Key, "useWeapon", w.Value.cooldown / (w.Value.type == "unarmed" && perk("unarmed master") ? 2 : 1) * Mathf.Pow(0.98f, GameManager.Instance.getGame("attack speed")));
 		}
 		fightButton("eat meat", "eatMeat", _EAT_COOLDOWN);
 		fightButton("use meds", "useMeds", _MEDS_COOLDOWN);
@@ -226,7 +226,7 @@ public class WorldScene : World {
 
 	/// <summary>
 	/// A weapon button: pays the weapon's cost from the pack (nothing happens without it), then hits
-	/// by getHitChance, with the perks' damage.
+	/// by getHitChance, with the training's and the perks' damage.
 	/// </summary>
 	void useWeapon (GameObject g) {
 		weaponParam w = Weapons[g.name];
@@ -240,7 +240,7 @@ public class WorldScene : World {
 		}
 		if (Random.value > getHitChance(false))
 			return;
-		float dmg = w.damage;
+		float dmg = w.damage * Mathf.Pow(1.04f, GameManager.Instance.getGame("attack power"));
 		if (w.type == "unarmed")
 			dmg *= (perk("boxer") ? 1.8f : 1) * (perk("martial artist") ? 1.8f : 1) * (perk("unarmed master") ? 1.8f : 1);
 		if (w.type == "melee" && perk("barbarian"))
@@ -327,6 +327,8 @@ public class WorldScene : World {
 		dead = true;
 		HOTween.Kill(transform);
 		notify("the world fades");
+		// The lost pack waits in a supply cache (World.collectStores) for a later trip.
+		EncryptedPlayerPrefs.SetString("previousstores", Json.Serialize(GameManager.Instance.outfit));
 		GameManager.Instance.outfit.Clear();
 		goHome(true, false);
 	}

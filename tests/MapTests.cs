@@ -72,7 +72,7 @@ public class MapTests {
 
 	[Fact]
 	public void StarvationAndThirstKillTheSecondTimeAndThePackIsLost () {
-		WorldScene ws = Map(("outfit", "{\"fur\":3}"));
+		WorldScene ws = Map(("outfit", "{\"fur\":3,\"bullets\":2}"));
 		ws.water = 1;
 		Key(KeyCode.RightArrow);
 		Assert.Equal("there is no more water", TestGame.Text("Map/Notice"));
@@ -84,6 +84,8 @@ public class MapTests {
 		Assert.Equal("Game", EngineHost.CurrentScene);
 		Assert.Empty(GameManager.Instance.outfit);
 		Assert.Equal(0, GameManager.Instance.getStore("fur"));
+		// The lost pack waits in the cave's cache, which the setpiece fight's test empties.
+		Assert.Equal("{\"fur\":3,\"bullets\":2}", EncryptedPlayerPrefs.GetString("previousstores", ""));
 	}
 
 	[Fact]
@@ -113,8 +115,9 @@ public class MapTests {
 	}
 
 	[Fact]
-	public void SetpieceFightsUseThePacksWeaponsAndOfferLoot () {
-		Map(("outfit", "{\"torch\":1,\"bayonet\":1,\"rifle\":1,\"cured meat\":1}"), ("perks", "{\"barbarian\":1}"));
+	public void SetpieceFightsUseThePacksWeaponsAndOfferLootAndTheCacheReturnsALostPack () {
+		Map(("outfit", "{\"torch\":1,\"bayonet\":1,\"rifle\":1,\"cured meat\":1}"), ("perks", "{\"barbarian\":1}"),
+			("previousstores", "{\"fur\":3,\"bullets\":2}"));
 		StepFrom(3, 4, KeyCode.UpArrow);
 		TestGame.Click(Popup + "Buttons/go inside");
 		Assert.Equal(0, GameManager.Instance.getOutfit("torch"));
@@ -133,8 +136,24 @@ public class MapTests {
 		Assert.Equal(1, GameManager.Instance.getOutfit("scales"));
 		TestGame.Click(Popup + "Buttons/continue");
 		Assert.Equal("P", Tile(3, 3));
+		Assert.Equal(2, GameManager.Instance.getStore("fur"));
+		Assert.Equal(1, GameManager.Instance.getStore("bullets"));
 		TestGame.Click(Popup + "Buttons/leave");
 		Assert.Equal("#", Tile(4, 3));
+	}
+
+	[Fact]
+	public void TrainingStrengthensAndSpeedsTheWeapons () {
+		Map(("outfit", "{\"torch\":1,\"iron sword\":1}"), ("game", "{\"attack power\":10,\"attack speed\":10}"));
+		StepFrom(3, 4, KeyCode.UpArrow);
+		TestGame.Click(Popup + "Buttons/go inside");
+		Assert.Equal(2 * Mathf.Pow(0.98f, 10), TestGame.Find(Popup + "Buttons/iron sword").GetComponent<CoolingBtn>().cooltime, 3);
+		while (TestGame.Text(Popup + "Text").EndsWith("8/8")) {
+			TestGame.Click(Popup + "Buttons/iron sword");
+			EngineHost.Run(2.1f);
+		}
+		// 8 - 4 x 1.48 leaves 2.08.
+		Assert.EndsWith("cave lizard 3/8", TestGame.Text(Popup + "Text"));
 	}
 
 	[Fact]

@@ -161,6 +161,15 @@ public class SpaceTests {
 		Assert.Equal("Space", EngineHost.CurrentScene);
 		EngineHost.Run(1f);
 		Assert.Equal("Game", EngineHost.CurrentScene);
+		// Back on the Ship tab, the lift-off cools down for a minute.
+		Assert.False(GM.makeCooldown);
+		TestGame.Click("LiftoffBtn");
+		EngineHost.Run(59);
+		TestGame.Click("LiftoffBtn");
+		Assert.Equal("Game", EngineHost.CurrentScene);
+		EngineHost.Run(1);
+		TestGame.Click("LiftoffBtn");
+		Assert.Equal("Space", EngineHost.CurrentScene);
 	}
 
 	[Fact]

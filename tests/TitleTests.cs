@@ -63,7 +63,7 @@ public class TitleTests {
 	}
 
 	[Fact]
-	public void PlayIsRefusedAbove3000CrystalsElseGoesToIntroOrGame () {
+	public void PlayIsRefusedAbove3000CrystalsElseGoesThroughTheIntroOnceToTheGame () {
 		TestGame.Fresh(("game", "{\"goldnum\":3001}"));
 		TestGame.Start("Title");
 		TestGame.Click("Title/Play");
@@ -73,8 +73,9 @@ public class TitleTests {
 		TestGame.Start("Title");
 		TestGame.Click("Title/Play");
 		EngineHost.Run(0.1f);
-		Assert.Equal("Intro", EngineHost.CurrentScene);
-		TestGame.Fresh(("game", "{\"start\":1}"));
+		Assert.Equal("Game", EngineHost.CurrentScene);
+		Assert.Equal(1, GM.getGame("start"));
+		EngineHost.Reset();
 		TestGame.Start("Title");
 		TestGame.Click("Title/Play");
 		EngineHost.Run(0.1f);

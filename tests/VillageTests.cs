@@ -24,17 +24,35 @@ public class VillageTests {
 	[Fact]
 	public void StartTidiesThePack () {
 		Path(("game", "{\"goldnum\":1}"), ("stores", "{\"bullets\":2,\"rifle\":3}"),
-			("outfit", "{\"crystal\":3,\"fur\":4,\"bullets\":5,\"rifle\":3}"));
+			("outfit", "{\"crystal\":3,\"fur\":4,\"cured meat\":2,\"bullets\":5,\"rifle\":3}"));
 		Assert.Equal(4, gm.getGame("goldnum"));
 		Assert.Equal(4, gm.getStore("fur"));
 		Assert.Equal(5, gm.getStore("bullets"));
-		// 15.5 packed in a bag of 10: the bullets go back whole, then one rifle.
-		Assert.Equal("{\"bullets\":0,\"rifle\":2}", EncryptedPlayerPrefs.GetString("outfit"));
+		// 17.5 packed in a bag of 10: the meat and the bullets go back whole, then one rifle.
+		Assert.Equal("{\"cured meat\":0,\"bullets\":0,\"rifle\":2}", EncryptedPlayerPrefs.GetString("outfit"));
 		Assert.Equal(3, gm.getStore("rifle"));
-		// No cured meat: embark does nothing. The first-embark hint is sized to its text.
+		// No cured meat left packed: embark does nothing. The first-embark hint is sized to its text.
 		Click("EmbarkBtn");
 		Assert.Equal("Game", EngineHost.CurrentScene);
 		Assert.True(TestGame.Find("EmbarkBtn/notice/chatbg").GetComponent<UI2DSprite>().height > 28);
+	}
+
+	[Fact]
+	public void WorkersBringIncomeWhileTheVillageIsOpen () {
+		TestGame.Fresh(("workers", "{\"gatherer\":2}"), ("stores", "{\"wood\":5}"));
+		TestGame.Start("Game");
+		EngineHost.Run(21);
+		Assert.Equal(9, gm.getStore("wood"));
+	}
+
+	[Fact]
+	public void TheShipTabLiftsOffToTheSky () {
+		TestGame.Fresh(("game", "{\"spaceShip\":1}"));
+		TestGame.Start("Game");
+		Assert.Null(GameObject.Find("LiftoffBtn"));
+		Click("Tabs/Ship");
+		Click("LiftoffBtn");
+		Assert.Equal("Space", EngineHost.CurrentScene);
 	}
 
 	[Fact]

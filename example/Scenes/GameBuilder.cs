@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The village (Game scene): tabs, one panel per module (PathTap on Path), notices and the event popup;
+/// The village (Game scene): tabs, one panel per module (PathTap on Path, ShipTap on Ship), notices and the event popup;
 /// also the "supply" row prefab and the event popup the Map scene reuses.
 /// </summary>
 public static class GameBuilder {
@@ -21,7 +21,11 @@ public static class GameBuilder {
 		scene.panels = Build.Obj("Panels", root);
 		Build.Obj("Room", scene.panels, false);
 		Build.Obj("Outside", scene.panels, false);
-		Build.Obj("Ship", scene.panels, false);
+		ShipTap ship = Build.Obj("Ship", scene.panels, false).AddComponent<ShipTap>();
+		ship.LiftoffBtn = Build.Add<CoolingBtn>("LiftoffBtn", ship.gameObject);
+		ship.LiftoffBtn.target = ship.gameObject;
+		ship.LiftoffBtn.message = "OnLiftoffClick";
+		Build.Label("Label", ship.LiftoffBtn.gameObject, "lift off");
 		BuildPath(Build.Obj("Path", scene.panels, false));
 		scene.notice = Build.Label("Notice", root);
 		scene.eventPopup = BuildEventPopup(root);

@@ -1,14 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// The Title scene (the objects Splash's fields and Find paths name) and the empty Intro scene.
+/// The Title scene (the objects Splash's fields and Find paths name) and the Intro scene.
 /// </summary>
 public static class TitleBuilder {
 	static readonly string[] Languages = {"English", "Chinese", "French", "German", "Italian", "Japanese", "Korean", "Norwegian", "Polish", "Portuguese", "Russian", "Spanish", "Swedish", "Turkish", "Ukrainian", "Vietnamese", "Hungarian", "Indonesian"};
 
 	public static void Register () {
 		EngineHost.RegisterScene("Title", BuildTitle);
-		EngineHost.RegisterScene("Intro", () => {});
+		EngineHost.RegisterScene("Intro", () => Build.Add<Intro>("Intro", null));
 	}
 
 	static void BuildTitle () {
@@ -53,9 +53,11 @@ public static class TitleBuilder {
 		Build.Sponge("import", table, title, "saveClick");
 		splash.DebugText = Build.Label("DebugText", Build.Sponge("Debug", table, title, "BtnClick").gameObject, "Off");
 
-		// Opened from the settings' remove_ads button; it closes with the settings.
+		// Opened from the settings' remove_ads button; it closes with its close button or with the settings.
 		splash.remove_ad_popup = Build.Obj("remove_ad_popup", splash.settingPopup, false);
+		splash.remove_ad_popup.AddComponent<UIPopup>();
 		GameObject adChild = Build.Obj("Child", splash.remove_ad_popup);
+		Build.Button("close", adChild, splash.remove_ad_popup, "OnClose", "close");
 		Build.Label("GoldNum", adChild);
 		Build.Label("costNum", Build.Obj("image", Build.Sponge("yes", adChild, title, "Remove_ad_yes").gameObject), "100");
 

@@ -1,5 +1,5 @@
 // Stand-in for HOTween (Holoville.HOTween): HOTween.To animates named fields or properties of its
-// target (float, int, Vector3, Color, Quaternion as Euler angles, a PlugVector3Path) over scaled
+// target (float, int, Vector3, Quaternion as Euler angles, a PlugVector3Path) over scaled
 // time, with delay, loops, relative values and callbacks. Every ease is linear. As in the real
 // library, the tweens are advanced by an updater object (a DontDestroyOnLoad GameObject "HOTween")
 // made on the first To; tweens of destroyed Unity objects are dropped.

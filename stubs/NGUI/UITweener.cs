@@ -1,6 +1,6 @@
 // Stand-in for NGUI's tweens (UITweener, TweenScale, TweenPosition): while enabled, a tween moves
-// its factor from 0 to 1 over `duration` seconds of scaled time, applying from..to to its object,
-// and disables itself at the end.
+// its factor from 0 to 1 over `duration` seconds of unscaled time (the frame step, as NGUI ignores
+// the time scale by default), applying from..to to its object, and disables itself at the end.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour {
@@ -8,7 +8,7 @@ public abstract class UITweener : MonoBehaviour {
 	[SerializeField] float mFactor;
 
 	void Update () {
-		mFactor = duration > 0f ? Mathf.Clamp01(mFactor + Time.deltaTime / duration) : 1f;
+		mFactor = duration > 0f ? Mathf.Clamp01(mFactor + EngineHost.Step / duration) : 1f;
 		OnUpdate(mFactor);
 		if (mFactor == 1f)
 			enabled = false;
