@@ -87,13 +87,12 @@ public class Splash : MonoBehaviour {
 		// in a session. Later loads snap to the final state and show an interstitial instead.
 		if(!GameManager.Instance.title_ani)
 		{
-			// The mask grows to 30x over 1.8s and then destroys itself. The title fades in and
-			// bounces from 0.8s to 1.6s, and the round sprite fades from 1.3s to 2.1s, so the
-			// sprite keeps fading after the mask has finished growing.
-			HOTween.To(Mask_ani.transform,1.8f, new TweenParms().Prop("localScale", new Vector3(30,30,1)).Ease(EaseType.EaseInQuad).OnComplete(()=>{Destroy(Mask_ani);}));
+			// The mask grows to 30x over 1.8s. The title fades in and bounces from 0.8s to 1.6s,
+			// and the round sprite fades from 1.3s to 2.1s, when the mask destroys itself.
+			HOTween.To(Mask_ani.transform,1.8f, new TweenParms().Prop("localScale", new Vector3(30,30,1)).Ease(EaseType.EaseInQuad));
 			HOTween.To(tilteImage,0.8f, new TweenParms().Prop("alpha", 1).Ease(EaseType.Linear).Delay(0.8f));
 			UI2DSprite roundSprite = Mask_ani.transform.Find("round").GetComponent<UI2DSprite>();
-			HOTween.To(roundSprite,0.8f, new TweenParms().Prop("alpha", 0).Delay(1.3f));
+			HOTween.To(roundSprite,0.8f, new TweenParms().Prop("alpha", 0).Delay(1.3f).OnComplete(()=>{Destroy(Mask_ani);}));
 			HOTween.To(tilteImage.transform,0.8f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBounce).Delay(0.8f));
 			GameManager.Instance.title_ani = true;
 		}else{
@@ -120,8 +119,6 @@ public class Splash : MonoBehaviour {
 		switch(obj.name)
 		{
 			case "Play":
-				if(GameManager.Instance.getGame("goldnum") > 3000)
-					return;
 				// Unused assets are freed and a GC is forced before the loading screen starts the
 				// heavier scene.
 				Resources.UnloadUnusedAssets();

@@ -63,13 +63,8 @@ public class TitleTests {
 	}
 
 	[Fact]
-	public void PlayIsRefusedAbove3000CrystalsElseGoesThroughTheIntroOnceToTheGame () {
+	public void PlayGoesThroughTheIntroOnceToTheGameWhateverTheCrystals () {
 		TestGame.Fresh(("game", "{\"goldnum\":3001}"));
-		TestGame.Start("Title");
-		TestGame.Click("Title/Play");
-		EngineHost.Run(0.1f);
-		Assert.Equal("Title", EngineHost.CurrentScene);
-		TestGame.Fresh(("game", "{\"goldnum\":3000}"));
 		TestGame.Start("Title");
 		TestGame.Click("Title/Play");
 		EngineHost.Run(0.1f);
