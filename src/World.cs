@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 public class World : MonoBehaviour
 {
@@ -161,10 +162,10 @@ public class World : MonoBehaviour
 					string[] conditionarr = conditions.Split ('&');
 					for (int i=0;i<conditionarr.Length;i++) {
 						if (conditionarr[i].Contains("min")) {
-							min = float.Parse (conditionarr[i].Split ('=')[1]);
+							min = float.Parse (conditionarr[i].Split ('=')[1], CultureInfo.InvariantCulture);
 						}
 						if (conditionarr[i].Contains("max")) {
-							max = float.Parse (conditionarr[i].Split ('=')[1]);
+							max = float.Parse (conditionarr[i].Split ('=')[1], CultureInfo.InvariantCulture);
 						}
 						if (conditionarr[i].Contains("terrain")) {
 							terrain = conditionarr[i].Split ('=')[1];
@@ -188,9 +189,9 @@ public class World : MonoBehaviour
 					sp.enemy = gameMapreader.GetAttribute("enemy");
 					encounter.title = sp.enemy;
 					sp.ranged = israngedEnemy(sp.enemy);
-					sp.damage = float.Parse (gameMapreader.GetAttribute("damage"));
-					sp.hit = float.Parse (gameMapreader.GetAttribute("hit"));
-					sp.attackDelay = float.Parse (gameMapreader.GetAttribute("attackDelay"));
+					sp.damage = float.Parse (gameMapreader.GetAttribute("damage"), CultureInfo.InvariantCulture);
+					sp.hit = float.Parse (gameMapreader.GetAttribute("hit"), CultureInfo.InvariantCulture);
+					sp.attackDelay = float.Parse (gameMapreader.GetAttribute("attackDelay"), CultureInfo.InvariantCulture);
 					sp.health = int.Parse (gameMapreader.GetAttribute("health"));
 					sp.loot = new Dictionary<string, lootParam>();
 					string loot = gameMapreader.GetAttribute("loot");
@@ -205,13 +206,13 @@ public class World : MonoBehaviour
 						string[] ls = loots2[1].Split ('&');
 						for (int j=0;j<ls.Length;j++) {
 							if (ls[j].Contains("min")) {
-								sl.min = float.Parse (ls[j].Split ('=')[1]);
+								sl.min = float.Parse (ls[j].Split ('=')[1], CultureInfo.InvariantCulture);
 							}
 							if (ls[j].Contains("max")) {
-								sl.max = float.Parse (ls[j].Split ('=')[1]);
+								sl.max = float.Parse (ls[j].Split ('=')[1], CultureInfo.InvariantCulture);
 							}
 							if (ls[j].Contains("chance")) {
-								sl.chance = float.Parse (ls[j].Split ('=')[1]);
+								sl.chance = float.Parse (ls[j].Split ('=')[1], CultureInfo.InvariantCulture);
 							}
 						}
 						sp.loot.Add (loots2[0], sl);
@@ -285,9 +286,9 @@ public class World : MonoBehaviour
 					if (sp.enemy != null) {
 						sp.combat = true;
 						sp.ranged = israngedEnemy(sp.enemy);
-						sp.damage = float.Parse (gameMapreader.GetAttribute("damage"));
-						sp.hit = float.Parse (gameMapreader.GetAttribute("hit"));
-						sp.attackDelay = float.Parse (gameMapreader.GetAttribute("attackDelay"));
+						sp.damage = float.Parse (gameMapreader.GetAttribute("damage"), CultureInfo.InvariantCulture);
+						sp.hit = float.Parse (gameMapreader.GetAttribute("hit"), CultureInfo.InvariantCulture);
+						sp.attackDelay = float.Parse (gameMapreader.GetAttribute("attackDelay"), CultureInfo.InvariantCulture);
 						sp.health = int.Parse (gameMapreader.GetAttribute("health"));
 					}
 
@@ -302,13 +303,13 @@ public class World : MonoBehaviour
 							string[] ls = loots2[1].Split ('&');
 							for (int j=0;j<ls.Length;j++) {
 								if (ls[j].Contains("min")) {
-									sl.min = float.Parse (ls[j].Split ('=')[1]);
+									sl.min = float.Parse (ls[j].Split ('=')[1], CultureInfo.InvariantCulture);
 								}
 								if (ls[j].Contains("max")) {
-									sl.max = float.Parse (ls[j].Split ('=')[1]);
+									sl.max = float.Parse (ls[j].Split ('=')[1], CultureInfo.InvariantCulture);
 								}
 								if (ls[j].Contains("chance")) {
-									sl.chance = float.Parse (ls[j].Split ('=')[1]);
+									sl.chance = float.Parse (ls[j].Split ('=')[1], CultureInfo.InvariantCulture);
 								}
 							}
 							sp.loot.Add (loots2[0], sl);
@@ -448,7 +449,7 @@ public class World : MonoBehaviour
 								string[] comps = btn2[j].Split(':')[1].Split('&');
 								for (int k=0;k<comps.Length;k++) {
 									string scn = comps[k].Split('=')[0];
-									float prob = float.Parse(comps[k].Split('=')[1]);
+									float prob = float.Parse(comps[k].Split('=')[1], CultureInfo.InvariantCulture);
 									sbt.nextScene.Add(scn,prob);
 								}
 							}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -42,7 +43,15 @@ public class MapTests {
 
 	[Fact]
 	public void StartReadsTheStageLightsTheVillageAndFillsWaterAndHealth () {
-		WorldScene ws = Map(("perks", "{\"scout\":1}"), ("game", "{\"uncovermap\":1}"), ("stores", "{\"waterskin\":1}"));
+		// The stage data's dotted decimals read the same on a device whose locale uses a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		WorldScene ws;
+		try {
+			ws = Map(("perks", "{\"scout\":1}"), ("game", "{\"uncovermap\":1}"), ("stores", "{\"waterskin\":1}"));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal(new IVector2(7, 7), World.curPos);
 		Assert.Equal(41, Lit(ws));
 		Assert.True(GameManager.Instance.mask.FindAll(m => (bool)m).Count > 41);
