@@ -628,6 +628,10 @@ public class PvpScene : MonoBehaviour
 	}
 
 	public void die(){
+		// A fight is lost once: not after a win, nor again while the death already runs.
+		if (won || !battle_start) {
+			return;
+		}
 		dead = true;
 		battle_start = false;
 		GameManager.Instance.addGame ("loss", 1);
