@@ -66,7 +66,7 @@ public class EventsRoom{
                             notification = "traps are more effective with bait."
                         }},
                         { "buy compass", new Buttons{
-                            available = delegate {return true;},
+                            available = delegate {return GameManager.Instance.getStore("compass") < 1;},
                             cost = new Dictionary<string, long>{
                                 {"fur", 50},
                                 {"scales", 15},
@@ -195,13 +195,13 @@ public class EventsRoom{
                         // is always subtracted and some item is always granted, even when wood is
                         // empty.
                         float a = GameManager.Instance.getStore("wood");
-                        a*=0.1f;
+                        a=UnityEngine.Mathf.Floor(a*0.1f);
                         if(a==0) { a=1; }
-                        float b = a/5.0f;
+                        float b = UnityEngine.Mathf.Floor(a/5.0f);
                         if(b==0) { b=1; }
                         // wood 250 gives a = 25 and b = 5, so 25 wood is removed and 5 scales are
-                        // added. wood 3 gives a = 0.3 and b = 0.06. With wood at 0, a is forced to
-                        // 1, so 1 wood is still subtracted and b becomes 0.2.
+                        // added. wood 3 gives a = 0 and b = 0, both forced to 1. With wood at 0,
+                        // 1 wood is still subtracted and 1 scale added.
                         GameManager.Instance.addStoreM(new Dictionary<string, float>(){
                             {"wood", -a},
                             {"scales", b}
@@ -223,9 +223,9 @@ public class EventsRoom{
                 { "teeth", new scenesParam {
                     onLoad = delegate {
                         float a = GameManager.Instance.getStore("wood");
-                        a*=0.1f;
+                        a=UnityEngine.Mathf.Floor(a*0.1f);
                         if(a==0) { a=1; }
-                        float b = a/5.0f;
+                        float b = UnityEngine.Mathf.Floor(a/5.0f);
                         if(b==0) { b=1; }
                         // Same arithmetic as the scales scene, with teeth as the item granted. For
                         // example, wood 250 removes 25 wood and adds 5 teeth.
@@ -250,9 +250,9 @@ public class EventsRoom{
                 { "cloth", new scenesParam {
                     onLoad = delegate {
                         float a = GameManager.Instance.getStore("wood");
-                        a*=0.1f;
+                        a=UnityEngine.Mathf.Floor(a*0.1f);
                         if(a==0) { a=1; }
-                        float b = a/5.0f;
+                        float b = UnityEngine.Mathf.Floor(a/5.0f);
                         if(b==0) { b=1; }
                         // Same arithmetic as the scales scene, with cloth as the item granted. For
                         // example, wood 250 removes 25 wood and adds 5 cloth.
