@@ -488,7 +488,7 @@ public class EventsOustide {
 			population -= GameManager.Instance.workers [key];
 		}
 		if (population < 0) {
-			long removeExclusive = -population;
+			long excess = -population;
 			// Loops over a copy of the keys because addWoker changes the workers dictionary while
 			// the loop runs.
 			Dictionary<string, long> wokers = new Dictionary<string, long> (GameManager.Instance.workers);
@@ -497,13 +497,13 @@ public class EventsOustide {
 				// Example: 4 villagers left and workers {a:2, b:5} gives -3. Job a loses all 2,
 				// then job b loses the remaining 1, leaving b at 4, so 4 workers match 4
 				// villagers.
-				if (val < removeExclusive) {
-					removeExclusive -= val;
+				if (val < excess) {
+					excess -= val;
 					GameManager.Instance.addWoker (key, -val);
 				} else {
-					// When val equals removeExclusive, this branch also empties the job exactly.
+					// When val equals excess, this branch also empties the job exactly.
 					// The loop stops once the excess is used up.
-					GameManager.Instance.addWoker (key, -removeExclusive);
+					GameManager.Instance.addWoker (key, -excess);
 					break;
 				}
 			}

@@ -194,17 +194,18 @@ public class EventsRoom{
                         // Takes a tenth of the current wood. The zero checks below mean some wood
                         // is always subtracted and some item is always granted, even when wood is
                         // empty.
-                        float a = GameManager.Instance.getStore("wood");
-                        a=UnityEngine.Mathf.Floor(a*0.1f);
-                        if(a==0) { a=1; }
-                        float b = UnityEngine.Mathf.Floor(a/5.0f);
-                        if(b==0) { b=1; }
-                        // wood 250 gives a = 25 and b = 5, so 25 wood is removed and 5 scales are
-                        // added. wood 3 gives a = 0 and b = 0, both forced to 1. With wood at 0,
-                        // 1 wood is still subtracted and 1 scale added.
+                        float woodTaken = GameManager.Instance.getStore("wood");
+                        woodTaken=UnityEngine.Mathf.Floor(woodTaken*0.1f);
+                        if(woodTaken==0) { woodTaken=1; }
+                        float scalesGiven = UnityEngine.Mathf.Floor(woodTaken/5.0f);
+                        if(scalesGiven==0) { scalesGiven=1; }
+                        // wood 250 gives woodTaken = 25 and scalesGiven = 5, so 25 wood is removed
+                        // and 5 scales are added. wood 3 gives woodTaken = 0 and scalesGiven = 0,
+                        // both forced to 1. With wood at 0, 1 wood is still subtracted and 1 scale
+                        // added.
                         GameManager.Instance.addStoreM(new Dictionary<string, float>(){
-                            {"wood", -a},
-                            {"scales", b}
+                            {"wood", -woodTaken},
+                            {"scales", scalesGiven}
                         });
                     },
                     text=new string[] {
@@ -222,16 +223,16 @@ public class EventsRoom{
                 }},
                 { "teeth", new scenesParam {
                     onLoad = delegate {
-                        float a = GameManager.Instance.getStore("wood");
-                        a=UnityEngine.Mathf.Floor(a*0.1f);
-                        if(a==0) { a=1; }
-                        float b = UnityEngine.Mathf.Floor(a/5.0f);
-                        if(b==0) { b=1; }
+                        float woodTaken = GameManager.Instance.getStore("wood");
+                        woodTaken=UnityEngine.Mathf.Floor(woodTaken*0.1f);
+                        if(woodTaken==0) { woodTaken=1; }
+                        float teethGiven = UnityEngine.Mathf.Floor(woodTaken/5.0f);
+                        if(teethGiven==0) { teethGiven=1; }
                         // Same arithmetic as the scales scene, with teeth as the item granted. For
                         // example, wood 250 removes 25 wood and adds 5 teeth.
                         GameManager.Instance.addStoreM(new Dictionary<string, float>(){
-                            {"wood", -a},
-                            {"teeth", b}
+                            {"wood", -woodTaken},
+                            {"teeth", teethGiven}
                         });
                     },
                     text=new string[] {
@@ -249,16 +250,16 @@ public class EventsRoom{
                 }},
                 { "cloth", new scenesParam {
                     onLoad = delegate {
-                        float a = GameManager.Instance.getStore("wood");
-                        a=UnityEngine.Mathf.Floor(a*0.1f);
-                        if(a==0) { a=1; }
-                        float b = UnityEngine.Mathf.Floor(a/5.0f);
-                        if(b==0) { b=1; }
+                        float woodTaken = GameManager.Instance.getStore("wood");
+                        woodTaken=UnityEngine.Mathf.Floor(woodTaken*0.1f);
+                        if(woodTaken==0) { woodTaken=1; }
+                        float clothGiven = UnityEngine.Mathf.Floor(woodTaken/5.0f);
+                        if(clothGiven==0) { clothGiven=1; }
                         // Same arithmetic as the scales scene, with cloth as the item granted. For
                         // example, wood 250 removes 25 wood and adds 5 cloth.
                         GameManager.Instance.addStoreM(new Dictionary<string, float>(){
-                            {"wood", -a},
-                            {"cloth", b}
+                            {"wood", -woodTaken},
+                            {"cloth", clothGiven}
                         });
                     },
                     text=new string[] {
