@@ -135,18 +135,17 @@ public class Splash : MonoBehaviour {
 				settingPopup.SetActive(false);
 				GameObject CPIPopUp = (GameObject)Instantiate(Resources.Load("Prefabs/CPIPopUp"));
 				CPIPopUp.name = "CPIPopUp";
-				Vector3 popupPos2 = CPIPopUp.transform.localPosition;
+				Vector3 popupPos = CPIPopUp.transform.localPosition;
 				// The prefab's own local position is kept across the reparenting, because setting
 				// the parent alone would change it.
 				CPIPopUp.transform.parent = transform;
 				CPIPopUp.transform.localScale = Vector3.one;
-				CPIPopUp.transform.localPosition = popupPos2;
+				CPIPopUp.transform.localPosition = popupPos;
 				break;
 			case "remove_ads":
 				remove_ad_popup.SetActive(true);
 				UILabel removeAdsGold = remove_ad_popup.transform.Find("Child/GoldNum").GetComponent<UILabel>();
-				long removeAdPrice = GameManager.Instance.getGame("goldnum");
-				removeAdsGold.text = removeAdPrice.ToString();
+				removeAdsGold.text = GameManager.Instance.getGame("goldnum").ToString();
 				break;
 			case "World":
 				UnityEngine.SceneManagement.SceneManager.LoadScene("Map");
@@ -214,8 +213,8 @@ public class Splash : MonoBehaviour {
 					// so a child with no matching perk entry throws.
 					child.GetComponent<UILabel>().text = string.Format("[db3311]{0} : \n[ffffff]{1}", GameManager.Instance.getString(child.gameObject.name), GameManager.Instance.getString(PathTap.Perks[child.gameObject.name]["desc"]));
 				}
-				UITable[] perkTABLE = perksTransform.GetComponentsInChildren<UITable>();
-				foreach(UITable item in perkTABLE)
+				UITable[] perkTables = perksTransform.GetComponentsInChildren<UITable>();
+				foreach(UITable item in perkTables)
 				{
 					item.Reposition();
 				}
@@ -441,13 +440,13 @@ public class Splash : MonoBehaviour {
 	}
 
 	public void CouponClick (GameObject g) {
-		string couponObj = g.transform.parent.Find("code").GetComponent<UIInput>().value;
-		couponObj = couponObj.Trim();
+		string couponCode = g.transform.parent.Find("code").GetComponent<UIInput>().value;
+		couponCode = couponCode.Trim();
 		// Trimmed codes of five characters or fewer are ignored and show no error.
-		if(couponObj.Length > 5)
+		if(couponCode.Length > 5)
 		{
 			Dictionary<string, object> post = new Dictionary<string, object>();
-			post.Add("CouponCode",couponObj);
+			post.Add("CouponCode",couponCode);
 			GameManager.Instance.POST("https://"+GameManager.Instance.PlayfabTitleId+".playfabapi.com/Client/RedeemCoupon",post,wwwRecieved,true,couponError);
 		}
 	}
@@ -545,17 +544,17 @@ public class Splash : MonoBehaviour {
 		if(resultCode == 200)
 		{
 			Dictionary<string, object> data = lresult["data"] as Dictionary<string, object>;
-			Dictionary<string, object> data2 = data["Data"] as Dictionary<string, object>;
+			Dictionary<string, object> userData = data["Data"] as Dictionary<string, object>;
 			// A response with one entry or fewer counts as no backup.
-			if(data2.Count > 1){
-				foreach(KeyValuePair<string,object> d in data2){
-					Dictionary<string, object> ddd = d.Value as Dictionary<string, object>;
+			if(userData.Count > 1){
+				foreach(KeyValuePair<string,object> d in userData){
+					Dictionary<string, object> entry = d.Value as Dictionary<string, object>;
 					// Keys containing "map" or "mask" are skipped and not written on restore.
 					if(d.Key.Contains("map")||d.Key.Contains("mask")){
 						
 					}
 					else{
-						EncryptedPlayerPrefs.SetString(d.Key,(string)ddd["Value"]);
+						EncryptedPlayerPrefs.SetString(d.Key,(string)entry["Value"]);
 					}
 				}
 				// The restored prefs are reloaded into GameManager before the title reloads, so
