@@ -105,24 +105,24 @@ public class PvpScene : MonoBehaviour
 		}));
 
 		//pvpitem store
-		bool bcheck = false;
+		bool changed = false;
 		// Iterates over a copy because entries are removed from pvpitems inside the loop; removing
 		// while enumerating the live dictionary would throw.
-		Dictionary<string,long> spr = new Dictionary<string,long>( GameManager.Instance.pvpitems );
-		foreach (string key in spr.Keys) {
+		Dictionary<string,long> packed = new Dictionary<string,long>( GameManager.Instance.pvpitems );
+		foreach (string key in packed.Keys) {
 			// Crystals never stay in the PvP pack: any left over are converted into the "goldnum"
 			// game counter and dropped from pvpitems.
 			if (key == "crystal") {
 				GameManager.Instance.addGame ("goldnum", GameManager.Instance.pvpitems [key]);
 				GameManager.Instance.pvpitems.Remove (key);
-				bcheck = true;
+				changed = true;
 			}else{
 				// Items outside Pvp_carryable are moved back into storage and removed, so only the
 				// twelve listed weapons and supplies remain packed.
 				if (Pvp_carryable.ContainsKey (key) == false) {
 					GameManager.Instance.addStore (key, GameManager.Instance.pvpitems [key]);
 					GameManager.Instance.pvpitems.Remove (key);
-					bcheck = true;
+					changed = true;
 				}
 				// Packed counts may not exceed what storage holds; storage is topped up by the
 				// difference so that "available" (store minus packed) never goes negative.
@@ -133,25 +133,25 @@ public class PvpScene : MonoBehaviour
 		}
 
 		// A fresh copy is taken because the first pass may have removed keys.
-		spr = new Dictionary<string,long>( GameManager.Instance.pvpitems );
+		packed = new Dictionary<string,long>( GameManager.Instance.pvpitems );
 		float free = getFreeSpace ();
 		// When the pack is over capacity, items are moved back to storage until the overweight is
 		// covered. Example: free = -7, first key weighs 2 each with 3 packed (6 total), so all 3
 		// go back and 1 is still needed; the next key is then returned one unit at a time.
 		if (free < 0) {
 			float freeNeeded = -free;
-			foreach (string key in spr.Keys) {
+			foreach (string key in packed.Keys) {
 				long num = GameManager.Instance.getPvpitems (key);
 				float totWeight = num * PathTap.getWeight (key);
 				// A whole stack is returned only if it does not fully cover the shortfall;
 				// otherwise units are returned singly so no more than needed is removed.
 				if (totWeight < freeNeeded) {
 					freeNeeded -= totWeight;
-					bcheck = true;
+					changed = true;
 					GameManager.Instance.addPvpitems (key, -num, false);
 				} else {
 					for (int i = 0; i < num; i++) {
-						bcheck = true;
+						changed = true;
 						GameManager.Instance.addPvpitems (key, -1, false);
 						freeNeeded -= PathTap.getWeight (key);
 						if (freeNeeded <= 0) {
@@ -165,7 +165,7 @@ public class PvpScene : MonoBehaviour
 		}
 
 		// Saving happens only when something changed.
-		if (bcheck) {
+		if (changed) {
 			EncryptedPlayerPrefs.SetString ("pvpitems", Json.Serialize (GameManager.Instance.pvpitems));
 			updatePvpTable ();
 		}
@@ -176,7 +176,7 @@ public class PvpScene : MonoBehaviour
 			GameObject gotoPreviousPop = GameObject.Find ("gotoPreviousPopUp");
 			if (gotoPreviousPop == null) {
 				if (GameObject.Find ("lackofcost") != null) {
-					Destroy (GameObject.Find ("lackofcost").gameObject);
+					Destroy (GameObject.Find ("lackofcost"));
 				
 				} else if (GameObject.Find ("YesNoPopUp") != null) {
 					Destroy (GameObject.Find ("YesNoPopUp"));
@@ -280,9 +280,9 @@ public class PvpScene : MonoBehaviour
 		float free = getFreeSpace();
 		foreach (string key in Pvp_carryable.Keys) {
 			float num = GameManager.Instance.getPvpitems (key);
-			float stoneNum = GameManager.Instance.getStore (key);
+			float storeNum = GameManager.Instance.getStore (key);
 			t = pvpitemTable.transform.Find (key);
-			if (stoneNum > 0 || num > 0) {
+			if (storeNum > 0 || num > 0) {
 				if (t == null) {
 					go = (GameObject)Instantiate (Resources.Load ("Prefabs/supply"));
 					go.transform.parent = pvpitemTable.transform;
@@ -297,7 +297,7 @@ public class PvpScene : MonoBehaviour
 					childgo.transform.Find ("Num").GetComponent<UILabel> ().text = PathTap.getWeight(key).ToString();
 					GameObject childgo2 = go.transform.Find ("child/available").gameObject;
 					childgo2.transform.GetComponent<LocalText> ().changeText (childgo2.name);
-					childgo2.transform.Find ("Num").GetComponent<UILabel> ().text = (stoneNum - num).ToString ();
+					childgo2.transform.Find ("Num").GetComponent<UILabel> ().text = (storeNum - num).ToString ();
 				} else {
 					go = t.gameObject;
 					go.transform.Find ("name/num").GetComponent<UILabel> ().text = num.ToString ();
@@ -306,7 +306,7 @@ public class PvpScene : MonoBehaviour
 					childgo.transform.Find ("Num").GetComponent<UILabel> ().text = PathTap.getWeight(key).ToString();
 					GameObject childgo2 = go.transform.Find ("child/available").gameObject;
 					childgo2.transform.GetComponent<LocalText> ().changeText (childgo2.name);
-					childgo2.transform.Find ("Num").GetComponent<UILabel> ().text = (stoneNum - num).ToString ();
+					childgo2.transform.Find ("Num").GetComponent<UILabel> ().text = (storeNum - num).ToString ();
 				}
 
 				SpongeBtn plus = go.transform.Find ("child/updown/+").GetComponent<SpongeBtn>();
@@ -319,7 +319,7 @@ public class PvpScene : MonoBehaviour
 
 				// Plus is disabled when everything stored is already packed or one more unit would
 				// not fit.
-				if (num >= stoneNum || PathTap.getWeight (key) > free) {
+				if (num >= storeNum || PathTap.getWeight (key) > free) {
 					plus.setDisable (true);
 				} else {
 					plus.setDisable (false);
@@ -340,7 +340,7 @@ public class PvpScene : MonoBehaviour
 
 				// Plus10 needs ten more units in storage (num + 10 <= store) and room for ten
 				// units' weight.
-				if (num + 9 >= stoneNum || PathTap.getWeight (key) * 10 > free) {
+				if (num + 9 >= storeNum || PathTap.getWeight (key) * 10 > free) {
 					plus10.setDisable (true);
 				} else {
 					plus10.setDisable (false);
@@ -353,7 +353,7 @@ public class PvpScene : MonoBehaviour
 
 			} else {
 				//delete
-				if (stoneNum == 0 && t != null) {
+				if (storeNum == 0 && t != null) {
 					Destroy (t.gameObject);
 				}
 			}
@@ -378,8 +378,8 @@ public class PvpScene : MonoBehaviour
 				break;
 			}
 		}
-		playerInfo.transform.Find ("name").GetComponent<LocalText> ().changeText (newname);
-		playerInfo.transform.Find ("Image").GetComponent<UI2DSprite> ().sprite2D = WorldImage.getEnemyImage (newname);
+		playerInfo.Find ("name").GetComponent<LocalText> ().changeText (newname);
+		playerInfo.Find ("Image").GetComponent<UI2DSprite> ().sprite2D = WorldImage.getEnemyImage (newname);
 	}
 
 	void gotoHome(GameObject g){
@@ -425,23 +425,23 @@ public class PvpScene : MonoBehaviour
 			Invoke ("robotAction", UnityEngine.Random.Range(0.1f, 0.5f));
 			return;
 		}
-		List<string> spr = new List<string>();
-		spr.Add ("fists");
+		List<string> choices = new List<string>();
+		choices.Add ("fists");
 		foreach (string key in World.Weapons.Keys) {
 			if (GameManager.Instance.getPvpitems (key) > 0) {
-				spr.Add (key);
+				choices.Add (key);
 			}
 		}
 		// Healing is an option only when the bot is below max health.
 		if (enemyT.GetComponent<CharStatus> ().hp < enemyT.GetComponent<CharStatus> ().maxHp) {
 			if (GameManager.Instance.getPvpitems ("cured meat") > 0) {
-				spr.Add ("cured meat");
+				choices.Add ("cured meat");
 			}
 			if (GameManager.Instance.getPvpitems ("medicine") > 0) {
-				spr.Add ("medicine");
+				choices.Add ("medicine");
 			}
 		}
-		string thing = spr [UnityEngine.Random.Range (0, spr.Count)];
+		string thing = choices [UnityEngine.Random.Range (0, choices.Count)];
 		float cooldown = 1.0f;
 		float hp = enemyT.GetComponent<CharStatus> ().hp;
 		if (thing == "cured meat") {
@@ -483,7 +483,7 @@ public class PvpScene : MonoBehaviour
 		if (wandererT.GetComponent<CharStatus> ().hp > 0 && enemyT.GetComponent<CharStatus> ().hp > 0) {
 			// With four or more choices the next action comes sooner: the delay falls between 0.1
 			// and cooldown - 0.1 seconds.
-			if (spr.Count < 4) {
+			if (choices.Count < 4) {
 				Invoke ("robotAction", cooldown + UnityEngine.Random.Range(0, 0.2f));
 			} else {
 				Invoke ("robotAction", cooldown + UnityEngine.Random.Range(-cooldown + 0.1f, -0.1f));
@@ -497,14 +497,14 @@ public class PvpScene : MonoBehaviour
 	/// </summary>
 	public void readyFight(string strMsg){
 		string[] s = strMsg.Split ('|');
-		string header = s[1];
+		string alias = s[1];
 		string name = s[2];
 		int gamewin = int.Parse (s[3]);
 		int gameloss = int.Parse (s [4]);
-		float bothealth = float.Parse (s [5]);
+		float enemyHealth = float.Parse (s [5]);
 
-		pvp_alias = header;
-		max_pvphealth = pvphealth = bothealth;
+		pvp_alias = alias;
+		max_pvphealth = pvphealth = enemyHealth;
 
 		Waiting.SetActive (false);
 		pvp_enemyname = name;
@@ -1322,8 +1322,8 @@ public class PvpScene : MonoBehaviour
 			} else if(pvp_enemyname == "golem" || pvp_enemyname == "yeti"){
 				sound = "golem_death";
 			}
-			AudioClip attacksound = Resources.Load ("Sounds/" + sound, typeof(AudioClip)) as AudioClip;
-			GameManager.Instance.Effect_sound (attacksound);
+			AudioClip deathSound = Resources.Load ("Sounds/" + sound, typeof(AudioClip)) as AudioClip;
+			GameManager.Instance.Effect_sound (deathSound);
 		}));
 		makeAllBtnEnable (false);
 		won = true;
@@ -1448,23 +1448,23 @@ public class PvpScene : MonoBehaviour
 					if (weight2 > 0) {
 						// Drop count is the fewest units of another item that free enough room.
 						// Example: need 3, free 1, item weighs 0.5 gives ceil(4) = 4.
-						int itt = (int)Mathf.Ceil ((weight - free) / weight2);
-						if (itt > GameManager.Instance.getPvpitems (key2)) {
-							itt = (int)GameManager.Instance.getPvpitems (key2);
+						int dropCount = (int)Mathf.Ceil ((weight - free) / weight2);
+						if (dropCount > GameManager.Instance.getPvpitems (key2)) {
+							dropCount = (int)GameManager.Instance.getPvpitems (key2);
 						}
 
-						if (itt > 0) {
+						if (dropCount > 0) {
 							GameObject go = (GameObject)Instantiate (Resources.Load ("Prefabs/eventBtn"));
 							go.name = key2;
 							NGUIBtn btn2 = go.GetComponent<NGUIBtn> ();
 							btn2.target = gameObject;
 							btn2.message = "dropStuff";
 							
-							go.GetComponentInChildren<UILabel> ().text = GameManager.Instance.getString(key2) + " x" + itt;
+							go.GetComponentInChildren<UILabel> ().text = GameManager.Instance.getString(key2) + " x" + dropCount;
 							go.transform.parent = t.transform;
 							go.transform.localScale = Vector3.one;
 							go.transform.localPosition = Vector3.zero;
-							btn2.num = itt;
+							btn2.num = dropCount;
 							
 							go.AddComponent<UIDragScrollView> ().scrollView = t.transform.parent.GetComponent<UIScrollView> ();
 						}
@@ -1576,8 +1576,8 @@ public class PvpScene : MonoBehaviour
 	}
 
 	void restorePvpItemsToStore(){
-		Dictionary<string,long> spr = new Dictionary<string,long>(GameManager.Instance.pvpitems);
-		foreach (string key in spr.Keys) {
+		Dictionary<string,long> packed = new Dictionary<string,long>(GameManager.Instance.pvpitems);
+		foreach (string key in packed.Keys) {
 			// Crystals become "goldnum"; other items go back to storage. Carryable items stay
 			// packed as well, so they are ready for the next match.
 			if(key == "crystal"){
