@@ -96,8 +96,8 @@ public class PathTap : MonoBehaviour {
     bool UpdateOutfit = false;
 
     //휴대할 수 없는 물품을 store에 이동
-    Dictionary<string,long> a = new Dictionary<string, long>(GameManager.Instance.outfit);
-    foreach (string key in a.Keys) {
+    Dictionary<string,long> packed = new Dictionary<string, long>(GameManager.Instance.outfit);
+    foreach (string key in packed.Keys) {
       //set crystal to goldnum
       if(key == "crystal") {
         GameManager.Instance.addGame("goldnum",GameManager.Instance.getOutfit(key));
@@ -120,29 +120,29 @@ public class PathTap : MonoBehaviour {
     }
     // Re-snapshot after the moves above so the overweight pass sees only carryable items and can
     // change the outfit while iterating the copy.
-    a = new Dictionary<string, long>(GameManager.Instance.outfit);
+    packed = new Dictionary<string, long>(GameManager.Instance.outfit);
     float space = getFreeSpace();
     // Over the limit, for example after fatigue grew or a bag expired: whole stacks return to
     // storage until the excess is covered, and the stack that would cover it is returned one unit
     // at a time. With 2 over, a stack of 5 bullets (0.5 total) goes back whole and then single
     // rifles (5 each) are returned until the excess is gone.
     if (space < 0) {
-      float neg = -space;
-      foreach (string key in a.Keys) {
+      float excess = -space;
+      foreach (string key in packed.Keys) {
         long num = GameManager.Instance.getOutfit(key);
-        float total_we = num*getWeight(key);
+        float totalWeight = num*getWeight(key);
         // A stack lighter than the remaining excess goes back entirely and the loop continues with
         // the next item.
-        if (total_we < neg) {
-          neg -= total_we;
+        if (totalWeight < excess) {
+          excess -= totalWeight;
           UpdateOutfit = true;
           GameManager.Instance.addOutfit(key,-num,false);
         } else {
           for(int i=0;i<num;i++) {
             UpdateOutfit = true;
             GameManager.Instance.addOutfit(key,-1,false);
-            neg -= getWeight(key);
-            if(neg <= 0) {
+            excess -= getWeight(key);
+            if(excess <= 0) {
               break;
             }
           }
@@ -231,10 +231,10 @@ public class PathTap : MonoBehaviour {
 						case "attack power":
 							// Attack power shows 1.04^level, so level 10 is x 1.48; speed shows
 							// 1/0.98^level, and accuracy adds 0.3% per level.
-							stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow((float)1.04f,(float)level).ToString("0.00");
+							stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow(1.04f,(float)level).ToString("0.00");
 							break;
 						case "attack speed":
-							stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+(1/(float)Mathf.Pow((float)0.98f,(float)level)).ToString("0.00");
+							stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+(1/Mathf.Pow(0.98f,(float)level)).ToString("0.00");
 							break;
 						case "attack accuracy":
 							stat.Find(name+"/Num").GetComponent<UILabel>().text = "+ "+(0.003f*level*100).ToString("0.0")+"%";
@@ -255,22 +255,22 @@ public class PathTap : MonoBehaviour {
               case "attack power":
                 // Costs grow 5% per level (10% for the wood cost of accuracy), shown truncated:
                 // attack power at level 10 needs 3 × 1.629 = 4 red stone and 81 meat.
-                items.Add("red stone",(float)(3)*Mathf.Pow((float)1.05f,(float)level));
-                items.Add("meat",(float)(50)*Mathf.Pow((float)1.05f,(float)level));
+                items.Add("red stone",3*Mathf.Pow(1.05f,(float)level));
+                items.Add("meat",50*Mathf.Pow(1.05f,(float)level));
                 break;
               case "attack speed":
-                items.Add("red stone",(float)(4)*Mathf.Pow((float)1.05f,(float)level));
-                items.Add("fur",(float)(80)*Mathf.Pow((float)1.05f,(float)level));
+                items.Add("red stone",4*Mathf.Pow(1.05f,(float)level));
+                items.Add("fur",80*Mathf.Pow(1.05f,(float)level));
                 break;
               case "attack accuracy":
-                items.Add("red stone",(float)(2)*Mathf.Pow((float)1.05f,(float)level));
-                items.Add("wood",(float)(150)*Mathf.Pow((float)1.10f,(float)level));
+                items.Add("red stone",2*Mathf.Pow(1.05f,(float)level));
+                items.Add("wood",150*Mathf.Pow(1.10f,(float)level));
                 break;
             }
 						// Past level 20 each step also costs crystals, 1.05^(level−20), truncated,
 						// so level 35 needs 2.
 						if(level > 20) {
-							items.Add("goldnum",Mathf.Pow((float)1.05f,(float)(level - 20)));
+							items.Add("goldnum",Mathf.Pow(1.05f,(float)(level - 20)));
 						}
 						foreach(KeyValuePair<string,float> i in items) {
 							GameObject DpObj = table.transform.Find(name+"/child/DpTable/"+i.Key).gameObject;
@@ -290,10 +290,10 @@ public class PathTap : MonoBehaviour {
           long level = GameManager.Instance.getGame(name);
 					switch(name) {
 						case "fatigue":
-							stat2.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow((float)0.98f,(float)level).ToString("0.00");
+							stat2.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow(0.98f,(float)level).ToString("0.00");
 							break;
 						case "contamination":
-							stat2.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow((float)0.98f,(float)level).ToString("0.00");
+							stat2.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow(0.98f,(float)level).ToString("0.00");
 							break;
 
 					}
@@ -433,10 +433,10 @@ public class PathTap : MonoBehaviour {
     }
 		switch(name) {
 			case "attack power":
-				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow((float)1.04f,(float)level).ToString("0.00");
+				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow(1.04f,(float)level).ToString("0.00");
 				break;
 			case "attack speed":
-				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+(1/(float)Mathf.Pow((float)0.98f,(float)level)).ToString("0.00");
+				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+(1/Mathf.Pow(0.98f,(float)level)).ToString("0.00");
 				break;
 			case "attack accuracy":
 				stat.Find(name+"/Num").GetComponent<UILabel>().text = "+ "+(0.003f*level*100).ToString("0.0")+"%";
@@ -456,20 +456,20 @@ public class PathTap : MonoBehaviour {
   		Dictionary<string,float> items = new Dictionary<string, float>();
       switch(name) {
         case "attack power":
-          items.Add("red stone",(float)(3)*Mathf.Pow((float)1.05f,(float)level));
-          items.Add("meat",(float)(50)*Mathf.Pow((float)1.05f,(float)level));
+          items.Add("red stone",3*Mathf.Pow(1.05f,(float)level));
+          items.Add("meat",50*Mathf.Pow(1.05f,(float)level));
           break;
         case "attack speed":
-          items.Add("red stone",(float)(4)*Mathf.Pow((float)1.05f,(float)level));
-          items.Add("fur",(float)(80)*Mathf.Pow((float)1.05f,(float)level));
+          items.Add("red stone",4*Mathf.Pow(1.05f,(float)level));
+          items.Add("fur",80*Mathf.Pow(1.05f,(float)level));
           break;
         case "attack accuracy":
-          items.Add("red stone",(float)(2)*Mathf.Pow((float)1.05f,(float)level));
-          items.Add("wood",(float)(150)*Mathf.Pow((float)1.10f,(float)level));
+          items.Add("red stone",2*Mathf.Pow(1.05f,(float)level));
+          items.Add("wood",150*Mathf.Pow(1.10f,(float)level));
           break;
       }
   		if(level > 20) {
-  			items.Add("goldnum",Mathf.Pow((float)1.05f,(float)(level - 20)));
+  			items.Add("goldnum",Mathf.Pow(1.05f,(float)(level - 20)));
   		}
   		foreach(KeyValuePair<string,float> i in items) {
   			GameObject DpObj = trainingTable.transform.Find(name+"/child/DpTable/"+i.Key).gameObject;
@@ -511,10 +511,10 @@ public class PathTap : MonoBehaviour {
     GameManager.Instance.addGame(name,-1);
 		switch(name) {
 			case "fatigue":
-				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow((float)0.98f,(float)level).ToString("0.00");
+				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow(0.98f,(float)level).ToString("0.00");
 				break;
 			case "contamination":
-				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow((float)0.98f,(float)level).ToString("0.00");
+				stat.Find(name+"/Num").GetComponent<UILabel>().text = "x "+Mathf.Pow(0.98f,(float)level).ToString("0.00");
 				break;
 
 		}
@@ -571,9 +571,9 @@ public class PathTap : MonoBehaviour {
       armor = "leather";
     }
 
-    Transform armorTrf = supplyTable.transform.Find("armour");
+    Transform rowTrf = supplyTable.transform.Find("armour");
     GameObject supplyWrap;
-    if(armorTrf == null) {
+    if(rowTrf == null) {
       supplyWrap = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/supply"));
       supplyWrap.transform.parent = supplyTable.transform;
       supplyWrap.transform.localScale = Vector3.one;
@@ -587,13 +587,13 @@ public class PathTap : MonoBehaviour {
       supplyWrap.transform.Find("child/available").gameObject.SetActive(false);
       supplyWrap.transform.Find("name/arrow").gameObject.SetActive(false);
     } else {
-      supplyWrap = armorTrf.gameObject;
+      supplyWrap = rowTrf.gameObject;
       supplyWrap.transform.Find("name/num").GetComponent<UILabel>().text = GameManager.Instance.getString(armor);
     }
 
     //write up water
-    armorTrf = supplyTable.transform.Find("water");
-    if(armorTrf == null) {
+    rowTrf = supplyTable.transform.Find("water");
+    if(rowTrf == null) {
       supplyWrap = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/supply"));
       supplyWrap.transform.parent = supplyTable.transform;
       supplyWrap.transform.localScale = Vector3.one;
@@ -606,7 +606,7 @@ public class PathTap : MonoBehaviour {
       supplyWrap.transform.Find("child/available").gameObject.SetActive(false);
       supplyWrap.transform.Find("name/arrow").gameObject.SetActive(false);
     } else {
-      supplyWrap = armorTrf.gameObject;
+      supplyWrap = rowTrf.gameObject;
       supplyWrap.transform.Find("name/num").GetComponent<UILabel>().text = World.getMaxWater().ToString();
     }
 
@@ -615,9 +615,9 @@ public class PathTap : MonoBehaviour {
     foreach(string i in carryable.Keys) {
       float outfit = GameManager.Instance.getOutfit(i);
       float store = GameManager.Instance.getStore(i);
-      armorTrf = supplyTable.transform.Find(i);
+      rowTrf = supplyTable.transform.Find(i);
       if(store > 0 || outfit > 0) {
-        if(armorTrf == null) {
+        if(rowTrf == null) {
           supplyWrap = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/supply"));
           supplyWrap.transform.parent = supplyTable.transform;
           supplyWrap.transform.localScale = Vector3.one;
@@ -632,7 +632,7 @@ public class PathTap : MonoBehaviour {
           available_go.transform.GetComponent<LocalText>().changeText(available_go.name);
           available_go.transform.Find("Num").GetComponent<UILabel>().text = (store - outfit).ToString();
         } else {
-          supplyWrap = armorTrf.gameObject;
+          supplyWrap = rowTrf.gameObject;
           supplyWrap.transform.Find("name/num").GetComponent<UILabel>().text = outfit.ToString();
           GameObject weight_go = supplyWrap.transform.Find("child/weight").gameObject;
           weight_go.transform.GetComponent<LocalText>().changeText(weight_go.name);
@@ -681,8 +681,8 @@ public class PathTap : MonoBehaviour {
         } else {
           btn2.setDisable(false);
         }
-      } else if(store == 0 && armorTrf != null ) {
-        GameObject.Destroy(armorTrf.gameObject);
+      } else if(store == 0 && rowTrf != null ) {
+        GameObject.Destroy(rowTrf.gameObject);
       }
     }
     // The 0.2 s no-op tween only delays the Reposition until the new rows have been laid out.
@@ -784,7 +784,7 @@ public class PathTap : MonoBehaviour {
     } else if(GameManager.Instance.getStore("rucksack") > 0) {
       capacity += 10;
     }
-		capacity *= Mathf.Pow((float)0.98f,(float)fatigue);
+		capacity *= Mathf.Pow(0.98f,(float)fatigue);
     if(GameManager.Instance.getGame("buybag") > 0) {
       capacity += 30;
     }
