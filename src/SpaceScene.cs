@@ -429,8 +429,8 @@ public class SpaceScene : MonoBehaviour
 		StopCoroutine ("addMeterScore");
 
 		SpongeUtils.getChildGameObject(player, "explosion", true).SetActive(true);
-		AudioClip battle_pc_death = Resources.Load ("Sounds/sky_pc_death", typeof(AudioClip)) as AudioClip;
-		GameManager.Instance.Effect_sound (battle_pc_death);
+		AudioClip deathSound = Resources.Load ("Sounds/sky_pc_death", typeof(AudioClip)) as AudioClip;
+		GameManager.Instance.Effect_sound (deathSound);
 
 		// This is a zero-distance tween used as a 0.2-second timer before hiding the player
 		// sprite.
@@ -631,12 +631,12 @@ public class SpaceScene : MonoBehaviour
 			}
 
 			Vector3 ScreenPosition = Vector3.zero;
-			for (int fingerId = 0; fingerId < Input.touchCount; fingerId++) {
-				RaycastHit2D hit2d = Physics2D.Raycast (Camera.main.ScreenToWorldPoint (Input.GetTouch (fingerId).position), Vector2.zero);
+			for (int touchIndex = 0; touchIndex < Input.touchCount; touchIndex++) {
+				RaycastHit2D hit2d = Physics2D.Raycast (Camera.main.ScreenToWorldPoint (Input.GetTouch (touchIndex).position), Vector2.zero);
 				if (hit2d.collider != null && hit2d.transform.gameObject == gameObject) {
 					// The touch is converted to the camera's local units so it can be compared
 					// with player.localPosition.
-					ScreenPosition = Camera.main.ScreenToWorldPoint (Input.GetTouch (fingerId).position) / Camera.main.transform.lossyScale.x;
+					ScreenPosition = Camera.main.ScreenToWorldPoint (Input.GetTouch (touchIndex).position) / Camera.main.transform.lossyScale.x;
 					break;
 				}
 			}

@@ -431,11 +431,11 @@ public class World : MonoBehaviour
 						// nextScene:scene=prob&.... The action name becomes the button's key, so
 						// two buttons with the same action in one scene throw.
 						string[] btn2 = btn[i].Split ('/');
-						string sceneList = string.Empty;
+						string action = string.Empty;
 						Buttons sbt = new Buttons();
 						for (int j=0;j<btn2.Length;j++) {
 							if (btn2[j].Contains ("action")) {
-								sceneList = btn2[j].Split('=')[1];
+								action = btn2[j].Split('=')[1];
 							} else if (btn2[j].Contains ("cost")) {				
 								sbt.cost = new Dictionary<string,long>();
 								string[] comps = btn2[j].Split(':')[1].Split('&');
@@ -454,7 +454,7 @@ public class World : MonoBehaviour
 								}
 							}
 						}
-						sp.buttons.Add(sceneList,sbt);
+						sp.buttons.Add(action,sbt);
 					}
 					// A repeated scene id within one building throws here.
 					setpiece.scenes.Add (sc, sp);
@@ -796,7 +796,7 @@ public class World : MonoBehaviour
 			// stage keeps the player on it.
 			if (GameManager.Instance.currentstage < GameManager.Instance.highstage) {
 				GameManager.Instance.currentstage++;
-				GameManager.Instance.setGame("currentstage",(long)GameManager.Instance.currentstage);
+				GameManager.Instance.setGame("currentstage",GameManager.Instance.currentstage);
 			}
 		}
 
