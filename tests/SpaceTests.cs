@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The sky stage (SpaceScene) as the example builds it: one test a job of the Space issue, then
-/// its rules.
+/// The sky stage (SpaceScene) as the example builds it: flight, enemies, meteors, revive, crash
+/// and ending, then its rules.
 /// </summary>
 public class SpaceTests {
 	const string Hud = "Camera/Space/HUD/";

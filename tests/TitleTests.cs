@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The title screen (Splash) as the example builds it: one test a job of the title issue.
+/// The title screen (Splash) as the example builds it: every button and popup.
 /// </summary>
 public class TitleTests {
 	static GameManager GM { get { return GameManager.Instance; } }
